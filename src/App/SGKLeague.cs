@@ -1,0 +1,237 @@
+using System;
+using UnityEngine;
+using System.Linq;
+using System.Text;
+using System.Collections.Generic;
+using ud = UnityEngine.Debug;
+using Newtonsoft.Json;
+using App;
+
+namespace App {
+	/// <summary>
+	/// A tournament whose state round-trips through Json.NET into local player settings under keys
+	/// suffixed with Id; the short JsonProperty names shrink the saved text.
+	/// </summary>
+	public class SGKLeague : ILeague {
+		public string Id { get; set; }
+
+		public string Name { get; set; }
+
+		public int Price { get; set; }
+
+		[JsonProperty(PropertyName = "RC")]
+		public string RequiredCup { get; set; }
+
+		public List<SGKManager.SGKGroup> Groups { get; set; }
+
+		public int CurRoundId { get; set; }
+
+		public List<SGKRound> Rounds { get; set; }
+
+		[JsonProperty(PropertyName = "LS")]
+		public SGKManager.Stage LastStage { get; set; }
+
+		[JsonProperty(PropertyName = "IsP")]
+		public bool IsPlayed { get; set; }
+
+		[JsonIgnore]
+		public bool IsAvailable { get; set; }
+
+		[JsonIgnore]
+		public bool IsUnlocked { get; set; }
+
+		[JsonIgnore]
+		public bool IsAchieved { get; set; }
+
+		[JsonIgnore]
+		public float Progress { get; set; }
+
+		public void Init() {
+			if (this.Rounds == null) {
+				// The rounds file is chosen by team count, assuming four teams per group: 8 groups
+				// load "sgk_rounds_32".
+				var textAsset = Resources.Load<TextAsset>("Data/sgk_rounds_" + this.Groups.Count * 4);
+				this.Rounds = JsonConvert.DeserializeObject<List<SGKRound>>(textAsset.text);
+			}
+
+			// Order matters: the team is looked up only inside the group marked here, and First
+			// throws if the saved group or team id is not present.
+			this.SetMyGroup((string) Settings.Local.SGK.LastGroupId.Value);
+			this.SetMyTeam((string) Settings.Local.SGK.LastTeamId.Value);
+			this.MoveMyTeamToTop();
+			// Round ids start at 1 and CurRoundId indexes Rounds as CurRoundId - 1, so this points
+			// at the first round.
+			this.CurRoundId = 1;
+		}
+
+		public float GetProgress() {
+			var num = (from x in this.Rounds
+				where x.IsDone
+				select x).Count<SGKRound>();
+
+			// With no rounds this divides zero by zero and returns NaN; 3 done of 8 gives 0.375,
+			// rounded to 0.38.
+			var num2 = (float) num / (float) this.Rounds.Count;
+
+			return (float) Math.Round(num2, 2);
+		}
+
+		public void Save() {
+			var value = JsonConvert.SerializeObject(this);
+			ExtendedPlayerPrefs.SetString("sgk_saved_data_" + this.Id, value);
+			ExtendedPlayerPrefs.SetFloat("sgk_saved_progress_" + this.Id, this.GetProgress());
+
+			// The flag is set after serialising, so the first saved copy still stores IsPlayed as
+			// false.
+			if (!this.IsPlayed) {
+				this.IsPlayed = true;
+			}
+
+			ud.Log("[Save] IsPlayed=" + this.IsPlayed);
+		}
+
+		public void Load() {
+			var @string = ExtendedPlayerPrefs.GetString("sgk_saved_data_" + this.Id, string.Empty);
+			// Only persisted fields are copied back; the JsonIgnore flags and Progress keep their
+			// current values.
+			var sgkleague = JsonConvert.DeserializeObject<SGKLeague>(@string);
+			this.Id = sgkleague.Id;
+			this.Name = sgkleague.Name;
+			this.Price = sgkleague.Price;
+			this.RequiredCup = sgkleague.RequiredCup;
+			this.Groups = sgkleague.Groups;
+			this.CurRoundId = sgkleague.CurRoundId;
+			this.LastStage = sgkleague.LastStage;
+			this.Rounds = sgkleague.Rounds;
+			this.IsPlayed = sgkleague.IsPlayed;
+		}
+
+		public void DeleteSaveData() {
+			// Writing an empty string rather than removing the key is what makes HasSavedData
+			// report false.
+			ExtendedPlayerPrefs.SetString("sgk_saved_data_" + this.Id, string.Empty);
+			ExtendedPlayerPrefs.SetFloat("sgk_saved_progress_" + this.Id, 0f);
+			ud.Log("[DeleteSaveData]");
+		}
+
+		public bool HasSavedData() {
+			var @string = ExtendedPlayerPrefs.GetString("sgk_saved_data_" + this.Id, string.Empty);
+			var result = false;
+			if (@string != string.Empty) {
+				// Progress is refreshed only when saved data exists, otherwise it keeps its
+				// previous value.
+				this.Progress = ExtendedPlayerPrefs.GetFloat("sgk_saved_progress_" + this.Id, 0f);
+				result = true;
+			}
+
+			return result;
+		}
+
+		public SGKRound GetNextRound() {
+			return this.Rounds[this.CurRoundId - 1];
+		}
+
+		public SGKRound GetCurRound() {
+			SGKRound result;
+
+			if (this.Rounds.Count == 0) {
+				result = null;
+			}
+			else {
+				result = this.Rounds[this.CurRoundId - 1];
+			}
+
+			return result;
+		}
+
+		public SGKRound GetRoundById(int roundId) {
+			SGKRound result;
+
+			if (this.Rounds.Count == 0) {
+				result = null;
+			}
+			else {
+				result = (from x in this.Rounds
+					where x.Id == roundId
+					select x).FirstOrDefault<SGKRound>();
+			}
+
+			return result;
+		}
+
+		public SGKManager.SGKGroup GetMyGroup() {
+			return (from x in this.Groups
+				where x.IsMine
+				select x).First<SGKManager.SGKGroup>();
+		}
+
+		public void SetMyGroup(string name) {
+			(from x in this.Groups
+				where x.Name == name
+				select x).First<SGKManager.SGKGroup>().IsMine = true;
+		}
+
+		public Team GetMyTeam() {
+			return (from x in (from x in this.Groups
+					where x.IsMine
+					select x).First<SGKManager.SGKGroup>().Teams
+				where x.IsMine
+				select x).First<Team>();
+		}
+
+		public void SetMyTeam(string id) {
+			(from y in (from x in this.Groups
+					where x.IsMine
+					select x).First<SGKManager.SGKGroup>().Teams
+				where y.Id == id
+				select y).First<Team>().IsMine = true;
+		}
+
+		public void MoveMyTeamToTop() {
+			// orderby on !IsMine puts false, the player's team, first; the sort is stable, so
+			// other teams keep their order.
+			this.GetMyGroup().Teams = (from x in this.GetMyGroup().Teams
+				orderby !x.IsMine
+				select x).ToList<Team>();
+		}
+
+		public bool IsGroupEnds() {
+			var result = false;
+			if (this.CurRoundId == 3) {
+				result = true;
+			}
+
+			return result;
+		}
+
+		public List<Team> GetAllTeams() {
+			var list = new List<Team>();
+			foreach (var sgkgroup in this.Groups) {
+				list.AddRange(sgkgroup.Teams);
+			}
+
+			return list;
+		}
+
+		/// <summary>
+		/// Only rounds 1 to 3 count as group stage; any later round yields an empty list.
+		/// </summary>
+		public List<Match> GetGroupMatches() {
+			var list = new List<Match>();
+			if (this.CurRoundId == 1) {
+				list.AddRange(this.GetRoundById(1).Matches);
+			}
+			else if (this.CurRoundId == 2) {
+				list.AddRange(this.GetRoundById(1).Matches);
+				list.AddRange(this.GetRoundById(2).Matches);
+			}
+			else if (this.CurRoundId == 3) {
+				list.AddRange(this.GetRoundById(1).Matches);
+				list.AddRange(this.GetRoundById(2).Matches);
+				list.AddRange(this.GetRoundById(3).Matches);
+			}
+
+			return list;
+		}
+	}
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using UnityEngine.Events;
+namespace CrossPromoPopup
+{
+	public class PopupPromoMultiLoader : PopupLoader
+	{
+		public Button MyButton;
+		public ScrollRect MyScrollRect;
+		public Transform MyContent;		
+		public Text Name { get; set; }		
+		public List<PromoItem> PromoItems { get; set; }
+		
+		public override void Awake ()
+		{ 
+			base.Awake ();
+			 // Counts include this instance, so a second popup of either kind destroys itself.
+			 if (FindObjectsOfType<PopupPromoMultiLoader>().Length > 1 || FindObjectsOfType<PopupPromoSingleLoader>().Length > 1) {
+				Destroy (gameObject);
+			}
+		}
+		
+		public override void Start ()
+		{			
+			base.Start ();				
+			StartCoroutine (IEInit ());
+		}
+		
+		private IEnumerator IEInit ()
+		{
+			int count = 0;
+			// Adds one row per item as IsReady turns true; items whose download fails never become
+			// ready, so this loop keeps running for the life of the popup.
+			while (count != PromoItems.Count) {
+				foreach (PromoItem promoItem in PromoItems) {
+					if (promoItem.IsReady) {
+						count++;
+						// Cleared so the item is not added twice; a later popup with these items
+						// must download them again to show them.
+						promoItem.IsReady = false;
+						
+						GameObject childChild = (GameObject)Instantiate (OverlayManager.Instance.PopupPromoMultiChildPrefab);
+						childChild.transform.SetParent (MyContent, false);
+						PopupPromoMultiChildLoader loader = childChild.GetComponent<PopupPromoMultiChildLoader> ();
+						
+						loader.MyImage.sprite = promoItem.MyImageSprite;
+						loader.Name.text = promoItem.Name;
+						loader.SetListener (promoItem.PromoUrl);
+						
+						GameObject rateStar = (GameObject)Instantiate (OverlayManager.Instance.PopupStarPrefab);
+						rateStar.transform.SetParent (loader.StarsHolder, false);
+						PopupStarsLoader starsLoader = rateStar.GetComponent<PopupStarsLoader> ();
+						starsLoader.SetStarNumber (promoItem.Rate);
+					}
+				}				
+				yield return null;
+			}
+		}
+	}
+}
