@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -179,10 +180,13 @@ namespace App
           RequiredCoinArea.gameObject.SetActive(true);
           RequiredCoin.text = MySRRLeague.Price.ToString();
 
+          string requiredLeagueName = ControlCenter.Instance.MySRRManager.Leagues.First(x => x.Id == MySRRLeague.RequiredCup).Name;
+
           MyBtn.onClick.RemoveAllListeners();
           MyBtn.onClick.AddListener(() =>
           {
-            PopupUtils.LoadMessage(LanguageManager.Instance.CurModel.MsgLeagueNotAvailable);
+            string msg = string.Format(LanguageManager.Instance.CurModel.MsgLeagueNotAvailable, requiredLeagueName);
+            PopupUtils.LoadMessage(msg);
           });
         }
 
@@ -245,17 +249,15 @@ namespace App
     }
 
     /// <summary>
-    /// The result of IsLeagueUnlocked decides whether the purchase goes ahead. The confirm popup is
-    /// awaited until it unloads. Cancelling leaves, and confirming rebuilds the row before the
-    /// price is deducted.
+    /// Enough coins let the purchase go ahead. The confirm popup is awaited until it unloads.
+    /// Cancelling leaves the league locked; confirming unlocks it, rebuilds the row and then
+    /// deducts the price.
     /// </summary>
     private IEnumerator IEUnlock()
     {
       if (MySGKLeague != null)
       {
-        MySGKLeague.IsUnlocked = ProfileManager.Instance.MyProfile.IsLeagueUnlocked(MySGKLeague.Id, MySGKLeague.Price);
-
-        if (MySGKLeague.IsUnlocked)
+        if (ProfileManager.Instance.MyProfile.Coin >= MySGKLeague.Price)
         {
           GameObject confirmObj = PopupUtils.LoadConfirm(LanguageManager.Instance.CurModel.MsgConfirm_UnlockLeague);
           var loader = confirmObj.GetComponent<PopupConfirmLoader>();
@@ -263,6 +265,7 @@ namespace App
 
           if (loader.IsConfirmed == false) yield break;
 
+          MySGKLeague.IsUnlocked = ProfileManager.Instance.MyProfile.IsLeagueUnlocked(MySGKLeague.Id, MySGKLeague.Price);
           yield return StartCoroutine(IEInit());
           EventManager.DecreaseCoin(MySGKLeague.Price);
         }
@@ -274,9 +277,7 @@ namespace App
 
       if (MySRRLeague != null)
       {
-        MySRRLeague.IsUnlocked = ProfileManager.Instance.MyProfile.IsLeagueUnlocked(MySRRLeague.Id, MySRRLeague.Price);
-
-        if (MySRRLeague.IsUnlocked)
+        if (ProfileManager.Instance.MyProfile.Coin >= MySRRLeague.Price)
         {
           GameObject confirmObj = PopupUtils.LoadConfirm(LanguageManager.Instance.CurModel.MsgConfirm_UnlockLeague);
           var loader = confirmObj.GetComponent<PopupConfirmLoader>();
@@ -284,6 +285,7 @@ namespace App
 
           if (loader.IsConfirmed == false) yield break;
 
+          MySRRLeague.IsUnlocked = ProfileManager.Instance.MyProfile.IsLeagueUnlocked(MySRRLeague.Id, MySRRLeague.Price);
           yield return StartCoroutine(IEInit());
           EventManager.DecreaseCoin(MySRRLeague.Price);
         }

@@ -35,7 +35,7 @@ namespace App
 			
 			WatchVideoBtn.onClick.AddListener(() =>
 			{
-				ControlCenter.Instance.ShowOfferVideo();
+				_isDoneWatchingVideo = ControlCenter.Instance.ShowOfferVideo();
 			});
 		}
 

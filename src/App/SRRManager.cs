@@ -221,7 +221,7 @@ namespace App
             Debug.LogTrace("[IEUpdate] Start", this);
             // Applied only once per manager: when simulation is on, the current round resumes at
             // the last finished round.
-            if (Settings.Local.Sim.IsLeagueSimulated.Value && _simFlag)
+            if ((bool)Settings.Local.Sim.IsLeagueSimulated.Value && _simFlag)
             {
                 _simFlag = false;
                 _curRound = _curLeague.Rounds.Where(x => x.IsDone).Last();
