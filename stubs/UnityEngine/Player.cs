@@ -81,7 +81,10 @@ namespace UnityEngine
             Engine.Frame();
         }
 
-        /// <summary>The first active object that PATH names and that accept takes, or null.</summary>
+        /// <summary>
+        /// The first active object that PATH names (by its name, or by the text its label shows)
+        /// and that accept takes, or null.
+        /// </summary>
         public GameObject Find(string path, Func<GameObject, bool> accept = null)
         {
             var names = path.Split('/').Select(n => n.Trim()).ToArray();
@@ -97,7 +100,8 @@ namespace UnityEngine
         private static GameObject Search(GameObject go, string[] names, int index, Func<GameObject, bool> accept)
         {
             if (!go.activeInHierarchy) return null;
-            var match = go.name == names[index];
+            var label = go.GetComponent<Text>();
+            var match = go.name == names[index] || (label != null && label.text == names[index]);
             if (match && index == names.Length - 1 && accept(go)) return go;
             foreach (var child in go.transform.children.ToList())
             {
@@ -185,14 +189,14 @@ namespace UnityEngine
 
         private void Click(string path)
         {
-            var go = Find(path, g => g.GetComponent<Button>() != null || g.GetComponent<Toggle>() != null);
+            var go = Find(path, g => Target(g) != null);
             if (go == null)
             {
                 Engine.Out.WriteLine("Nothing to click at " + path);
                 return;
             }
 
-            var selectable = go.GetComponent<Selectable>();
+            var selectable = Target(go);
             if (!selectable.IsInteractable())
             {
                 Engine.Out.WriteLine("Not interactable: " + path);
@@ -207,6 +211,18 @@ namespace UnityEngine
             {
                 ((Button)selectable).onClick.Invoke();
             }
+        }
+
+        /// <summary>The button or toggle a tap on go reaches: its own, or the nearest above it.</summary>
+        private static Selectable Target(GameObject go)
+        {
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                var selectable = (Selectable)t.gameObject.GetComponent<Button>() ?? t.gameObject.GetComponent<Toggle>();
+                if (selectable != null) return selectable;
+            }
+
+            return null;
         }
 
         private void Type(string arg)
