@@ -73,7 +73,15 @@ public static class GameScene
         pool.PopupMessage = Prefab<PopupMessageLoader>(p, "PopupMessage").gameObject;
         pool.PopupConfirm = Prefab<PopupConfirmLoader>(p, "PopupConfirm").gameObject;
         pool.PopupConfirmExitLeague = Prefab<PopupConfirmExitLeague>(p, "PopupConfirmExitLeague").gameObject;
-        pool.PopupSettings = Prefab<PopupSettingsLoader>(p, "PopupSettings").gameObject;
+        var settings = Prefab<PopupSettingsLoader>(p, "PopupSettings");
+        Fill(settings);
+        settings.ResumeBtnText.text = "Resume";
+        settings.GuideBtnText.text = "Guide";
+        settings.QuitBtnText.text = "Quit";
+        foreach (var (label, button) in new[] { (settings.ResumeBtnText, settings.ResumeBtn), (settings.MusicBtnText, settings.MusicBtn),
+                     (settings.SoundBtnText, settings.SoundBtn), (settings.GuideBtnText, settings.GuideBtn), (settings.QuitBtnText, settings.QuitBtn) })
+            label.transform.SetParent(button.transform, false);
+        pool.PopupSettings = settings.gameObject;
         pool.PopupGuide = Prefab<PopupGuideLoader>(p, "PopupGuide").gameObject;
         pool.PopupEndMatch = Prefab<PopupEndMatchLoader>(p, "PopupEndMatch").gameObject;
         pool.PopupEndLeague = Prefab<PopupEndLeagueLoader>(p, "PopupEndLeague").gameObject;
@@ -105,10 +113,12 @@ public static class GameScene
             toggle.group = results;
         test.None.isOn = true;
 
-        var overlay = Add<OverlayManager>(c, "OverlayManager");
+        var overlay = Add<OverlayManager>(Child(root.transform, "OverlayCanvas").transform, "OverlayManager");
         overlay.PopupPromoSinglePrefab = PromoPopup<PopupPromoSingleLoader>(p, "PopupPromoSingle").gameObject;
         overlay.PopupPromoMultiPrefab = PromoPopup<PopupPromoMultiLoader>(p, "PopupPromoMulti").gameObject;
-        overlay.PopupPromoMultiChildPrefab = Prefab<PopupPromoMultiChildLoader>(p, "PopupPromoMultiChild").gameObject;
+        var promoChild = Prefab<PopupPromoMultiChildLoader>(p, "PopupPromoMultiChild");
+        promoChild.MyButton = Own<Button>(promoChild.gameObject);
+        overlay.PopupPromoMultiChildPrefab = promoChild.gameObject;
         overlay.PopupCloseButtonPrefab = Prefab<Button>(p, "PopupCloseButton").gameObject;
         var stars = Prefab<PopupStarsLoader>(p, "PopupStars");
         Fill(stars);
@@ -152,6 +162,7 @@ public static class GameScene
         home.HeaderBtn_2.transform.SetParent(home.Tabs, false);
         home.Holder_1.SetParent(home.Content_1, false);
         home.CreateCustomLeagueBtn_SGK.transform.SetParent(home.Content_1, false);
+        home.CreateCustomLeagueBtn_RequiredCoinTxt_SGK.transform.SetParent(home.CreateCustomLeagueBtn_SGK.transform, false);
         home.Holder_2.SetParent(home.Content_2, false);
         home.CreateCustomLeagueBtn_SRR.transform.SetParent(home.Content_2, false);
         home.CreateCustomLeagueBtn_RequiredCoinTxt_SRR.transform.SetParent(home.CreateCustomLeagueBtn_SRR.transform, false);

@@ -17,7 +17,7 @@ namespace App
         /// <summary>
         /// Shows the profile's coins; ProfileManager keeps it up to date.
         /// </summary>
-        public Text CoinTxt;
+        public Text CoinLabel;
         /// <summary>
         /// The canvas's CanvasGroup, made not interactable while CanvasEvent.Lock is in force.
         /// </summary>

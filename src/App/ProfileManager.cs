@@ -45,7 +45,7 @@ namespace App
         public IEnumerator IEInit()
         {
             MyProfile = new Profile();
-            CanvasManager.Instance.CoinTxt.text = MyProfile.Coin.ToString();
+            CanvasManager.Instance.CoinLabel.text = MyProfile.Coin.ToString();
             yield break;
         }
 
@@ -65,7 +65,7 @@ namespace App
         /// </summary>
         private void ChangeCoin(int amount, bool isIncreased)
         {
-            Text label = CanvasManager.Instance.CoinTxt;
+            Text label = CanvasManager.Instance.CoinLabel;
             label.text = MyProfile.Coin.ToString();
             MyProfile.Coin += isIncreased ? amount : -amount;
             AppUtils.ChangeIntegerEffect(label, amount, 1f, isIncreased);
