@@ -1,5 +1,7 @@
+using System.IO;
 using Xunit;
 
+/// <summary>One short test a job, through the scene that example/ builds, driven as a user drives it.</summary>
 public class FlowTests
 {
     [Fact]
@@ -7,12 +9,242 @@ public class FlowTests
     {
         var game = new Game(start: false);
         game.Player.Play(GameScene.Build());
-        Assert.Contains("gradient top #78DC5A bottom #145A1E", game.Show("Loading(Clone)"));
+        Assert.Contains("Fill  image none #FFFFFF gradient top #78DC5A bottom #145A1E", game.Show("Loading(Clone)"));
         game.Do("wait 6");
-        var home = game.Show("Home(Clone)");
-        Assert.Contains("\"1. Tiki Taka\"", home);
-        Assert.Contains("\"Best of the World 2017\"", home);
+        Assert.StartsWith("Nothing", game.Show("Loading(Clone)"));
+        Assert.Contains("\"Best of the World 2017\"", game.Show("Content_1"));
         game.Do("click HeaderBtn_2");
         Assert.Contains("\"Premier League 2016-17\"", game.Show("Content_2"));
+    }
+
+    [Fact]
+    public void TabsAndChaptersShowOneListAndOneChapterAtATime()
+    {
+        var game = new Game();
+        Assert.Contains("\"3. Golden Goal\"", game.Show("Content_1"));
+        Assert.DoesNotContain("Euro 2008", game.Show("Content_1"));
+        game.Do("click 2. Red Card");
+        var list = game.Show("Content_1");
+        Assert.Contains("\"Euro 2008\"", list);
+        Assert.DoesNotContain("Best of the World 2017", list);
+        game.Do("click HeaderBtn_2");
+        Assert.StartsWith("Nothing", game.Show("Content_1"));
+        Assert.Contains("\"La Liga 2016-17\"", game.Show("Content_2"));
+    }
+
+    [Fact]
+    public void SelectingUnlockingAndTheNotAvailableMessage()
+    {
+        var game = new Game();
+        game.Do("click Euro 2016");
+        Assert.Contains("#D93333", game.Row("Content_1", "Euro 2016"));
+        game.Do("click World Cup 2010", "wait 0.2");
+        Assert.Contains("\"Win World Cup 2014 to open this league.\"", game.Show("MessageHolder"));
+        game.Do("click HeaderBtn_2", "click La Liga 2016-17", "wait 0.2");
+        Assert.Contains("\"Win Premier League 2016-17 to open this league.\"", game.Show("MessageHolder"));
+
+        game.Do("click HeaderBtn_1", "type AddCoinInput = 250", "click AddCoinBtn", "click 2. Red Card", "click World Cup 2006", "wait 0.2");
+        Assert.Contains("\"Unlock this league with coins?\"", game.Show("PopupHolder"));
+        game.Do("click PopupHolder/CloseButton", "wait 0.5", "click Euro 2008", "click NextBtn", "wait 2", "click BackBtn", "wait 3", "click 2. Red Card");
+        Assert.Contains("RequiredCoin  \"200\"", game.Row("Content_1", "World Cup 2006"));
+        Assert.Equal("CoinLabel  \"250\"", game.Coins());
+
+        game.Do("click World Cup 2006", "wait 0.2", "click YesBtn", "wait 0.5");
+        Assert.DoesNotContain("RequiredCoin", game.Row("Content_1", "World Cup 2006"));
+        Assert.Equal("CoinLabel  \"50\"", game.Coins());
+        game.Do("click World Cup 2002", "wait 0.2");
+        Assert.Contains("\"Not enough coins.\"", game.Show("MessageHolder"));
+        game.Do("wait 4", "click Euro 2008", "click NextBtn", "wait 2", "click BackBtn", "wait 3", "click 2. Red Card");
+        Assert.DoesNotContain("RequiredCoin", game.Row("Content_1", "World Cup 2006"));
+    }
+
+    [Fact]
+    public void PickingATeamStartsTheTournamentInItsGroup()
+    {
+        var game = new Game();
+        game.Do("click Euro 2016", "click NextBtn", "wait 2");
+        var teams = game.Show("Team(Clone)/Content");
+        Assert.Contains("Title  \"Group F\"", teams);
+        game.Do("click NextBtn", "click Switzerland");
+        Assert.Contains("#D93333", game.Row("Team(Clone)/Content", "Switzerland"));
+        game.Do("click NextBtn", "wait 2");
+        var group = game.Show("GroupStage(Clone)");
+        Assert.Contains("GroupName  \"Group A\"", group);
+        Assert.Contains("NameA  \"SUI\"", group);
+    }
+
+    [Fact]
+    public void ATournamentRunsThroughGroupsAndKnockoutsToItsEndPopup()
+    {
+        var game = new Game();
+        game.Do("click AlwaysWin", "click 3. Golden Goal", "click Euro 1992", "click NextBtn", "wait 2", "click Denmark", "click NextBtn", "wait 2");
+        for (var round = 0; round < 3; round++)
+        {
+            Assert.Contains("GroupName  \"Group 1\"", game.Show("GroupStage(Clone)"));
+            Assert.Contains("\"YOU WIN!\"", game.PlayMatch());
+            game.Do("click NextBtn", "wait 1");
+        }
+
+        Assert.DoesNotContain("CupPrefab", game.Show("KnockoutStage(Clone)"));
+        game.PlayMatch();
+        game.Do("click NextBtn", "wait 1");
+        Assert.Contains("CupPrefab(Clone)", game.Show("KnockoutStage(Clone)"));
+        var end = game.PlayMatch();
+        Assert.Contains("Message  \"You are the champion!\"", end);
+        Assert.Contains("CoinTxt  \"100\"", end);
+        game.Do("click NextBtn", "wait 0.5");
+        Assert.Contains("RightName  \"SUPER\"", game.Show("TopMenu(Clone)"));
+        Assert.Contains("\"YOU WIN!\"", game.PlayMatch());
+        game.Do("click NextBtn", "wait 5", "click 3. Golden Goal");
+        var row = game.Row("Content_1", "Euro 1992");
+        Assert.Contains("CupCountTxt  \"1\"", row);
+        Assert.DoesNotContain("ProgressBarArea", row);
+    }
+
+    [Fact]
+    public void ASeasonRunsRoundByRoundToItsEndPopup()
+    {
+        var game = new Game();
+        game.Do("click HeaderBtn_2", "click Premier League 2016-17", "click NextBtn", "wait 2", "click Arsenal", "click NextBtn", "wait 2");
+        Assert.Contains("PositionTxt  \"#\"", game.Show("Figures(Clone)"));
+        game.PlayMatch();
+        game.Do("click NextBtn", "wait 1");
+        Assert.Matches("PosStatusIcon  image (Up|Down|Same)Rank", game.Show("Figures(Clone)/TableHolder"));
+        game.Do("click BackBtn", "wait 0.3", "click QuitBtn", "wait 3");
+
+        game.Do("click TournamentSimBtn", "click AlwaysWin", "click Premier League 2016-17", "click NextBtn", "wait 2", "click Chelsea", "click NextBtn", "wait 2");
+        Assert.Contains("NameTxt  \"Chelsea\"", game.Show("Figures(Clone)/TableHolder"));
+        var end = game.PlayMatch();
+        Assert.Contains("Message  \"You are the champion!\"", end);
+        game.Do("click NextBtn", "wait 5");
+        Assert.Contains("CupCountTxt  \"1\"", game.Row("Content_2", "Premier League 2016-17"));
+        Assert.Contains("RequiredCoin  \"200\"", game.Row("Content_2", "La Liga 2016-17"));
+        Assert.DoesNotContain("alpha", game.Row("Content_2", "La Liga 2016-17"));
+    }
+
+    [Theory]
+    [InlineData("Euro 2016", "Switzerland", "GroupStage(Clone)", "Content_1")]
+    [InlineData("Premier League 2016-17", "Arsenal", "Figures(Clone)", "Content_2")]
+    public void LeavingWithSaveResumesAndQuittingDeletesTheSave(string league, string team, string panel, string list)
+    {
+        var game = new Game();
+        if (list == "Content_2") game.Do("click HeaderBtn_2");
+        game.Do("click " + league, "click NextBtn", "wait 2", "click " + team, "click NextBtn", "wait 2");
+        game.PlayMatch();
+        game.Do("click NextBtn", "wait 1");
+        var played = game.Show(panel);
+        game.Do("click BackBtn", "wait 0.3", "click SaveQuitBtn", "wait 3");
+        Assert.Contains("ProgressSlider", game.Row(list, league));
+
+        var again = new Game(game.DataPath);
+        if (list == "Content_2") again.Do("click HeaderBtn_2");
+        again.Do("click " + league, "click NextBtn", "wait 2");
+        Assert.Equal(played, again.Show(panel));
+        again.Do("click BackBtn", "wait 0.3", "click QuitBtn", "wait 3");
+        Assert.DoesNotContain("ProgressBarArea", again.Row(list, league));
+    }
+
+    [Fact]
+    public void TheCustomLeagueEditorCreatesEditsAndDeletes()
+    {
+        var game = new Game();
+        game.Do("click HeaderBtn_2", "click CreateCustomLeagueBtn_SRR", "wait 1", "click NextBtn");
+        Assert.StartsWith("Nothing", game.Show("PopupHolder/Popup"));
+        game.Do("type LeagueNameTxt = Cup One", "click RandomBtn");
+        Assert.Contains("\"Selected teams: 20/20\"", game.Show("CustomInfoLbl_1"));
+        game.Do("click NextBtn", "wait 0.3", "click YesBtn", "wait 0.5");
+        Assert.Contains("\"Not enough coins.\"", game.Show("MessageHolder"));
+
+        game.Do("type AddCoinInput = 600", "click AddCoinBtn", "click NextBtn", "wait 0.3", "click YesBtn", "wait 3");
+        Assert.Contains("EditBtn", game.Row("Content_2", "Cup One"));
+        Assert.Equal("CoinLabel  \"100\"", game.Coins());
+
+        game.Do("click Cup One/EditBtn", "wait 1", "type LeagueNameTxt = Cup Two", "click NextBtn", "wait 0.3");
+        Assert.Contains("\"Cup Two saved.\"", game.Show("MessageHolder"));
+        game.Do("click BackBtn", "wait 3", "click Cup Two", "click NextBtn", "wait 2", "click Content/Name", "click NextBtn", "wait 2");
+        game.PlayMatch();
+        game.Do("click NextBtn", "wait 1", "click BackBtn", "wait 0.3", "click SaveQuitBtn", "wait 3");
+
+        game.Do("click Cup Two/EditBtn", "wait 1");
+        Assert.StartsWith("Nothing", game.Show("RandomBtn"));
+        Assert.StartsWith("Nothing", game.Show("AvailableTeamsPnl"));
+        Assert.Equal(20, game.Show("SelectedTeamsHolder").Split("[button, dimmed]").Length - 1);
+        game.Do("type LeagueNameTxt = Cup Three", "click NextBtn", "wait 0.3", "click BackBtn", "wait 3");
+        Assert.Contains("ProgressSlider", game.Row("Content_2", "Cup Three"));
+
+        game.Do("click Cup Three/EditBtn", "wait 1", "click DeleteBtn", "wait 0.3", "click YesBtn", "wait 3");
+        Assert.DoesNotContain("Cup Three", game.Show("Content_2"));
+    }
+
+    [Fact]
+    public void PopupsOpenWithTheirSoundAndClose()
+    {
+        var game = new Game();
+        game.Do("click SettingsBtn", "wait 0.5");
+        var settings = game.Show("PopupHolder");
+        Assert.Contains("\"Music: ON\"", settings);
+        Assert.DoesNotContain("ResumeBtn", settings);
+        Assert.Contains("Popup  sound played 1", game.Show("AudioManager"));
+        game.Do("click MusicBtn", "click SoundBtn", "click GuideBtn", "wait 0.5");
+        var popups = game.Show("PopupHolder");
+        Assert.Contains("\"Sound: OFF\"", popups);
+        Assert.Contains("\"Swipe toward the goal to shoot.\"", popups);
+        Assert.Contains("Popup  sound played 1 (muted)", game.Show("AudioManager"));
+        Assert.Contains("Music  sound played 0 (muted)", game.Show("AudioManager"));
+        game.Do("click PopupHolderBtn", "wait 0.5");
+        Assert.Equal("PopupHolder", game.Show("PopupHolder").Trim());
+
+        game.Do("click SoundBtn", "click World Cup 2010", "wait 2.5");
+        Assert.Contains("alpha 0.", game.Show("MessageHolder"));
+        game.Do("wait 1");
+        Assert.Equal("MessageHolder", game.Show("MessageHolder").Trim());
+    }
+
+    [Fact]
+    public void TheMatchPausesInSettingsAndPaysAgainForOneWatchedVideo()
+    {
+        var game = new Game();
+        game.Do("click Euro 2016", "click NextBtn", "wait 2", "click Switzerland", "click NextBtn", "wait 2", "click NextBtn", "wait 0.5");
+        game.Do("click SettingsBtn", "wait 2");
+        Assert.Contains("ResumeBtn  [button]", game.Show("PopupHolder"));
+        game.Do("click QuitBtn", "wait 0.2");
+        Assert.Contains("\"QUIT\"", game.Show("PopupHolder"));
+        game.Do("wait 4");
+        Assert.Contains("GoalA  \"\"", game.Show("GroupStage(Clone)/MatchesHolder"));
+
+        game.Do("click AlwaysWin", "click NextBtn", "wait 0.2", "click NextBtn", "wait 5", "click WatchVideoBtn");
+        Assert.Contains("WatchVideoBtn  [button]", game.Show("PopupHolder"));
+        var coins = int.Parse(game.Show("Popup/CoinTxt").Split('"')[1]);
+        game.Do("click IOVSBtn", "click WatchVideoBtn");
+        Assert.StartsWith("Nothing", game.Show("WatchVideoBtn"));
+        Assert.Equal("CoinLabel  \"" + 2 * coins + "\"", game.Coins());
+    }
+
+    [Fact]
+    public void TheTestPanelSwitchesResultsAndAddsCoins()
+    {
+        var game = new Game();
+        foreach (var (button, text) in new[] { ("TournamentSimBtn", "TournamentSimTxt"), ("MatchSimBtn", "MatchSimTxt"), ("IKNSBtn", "IKNSText"), ("IOVSBtn", "IOVSText"), ("IESBtn", "IESText") })
+        {
+            Assert.EndsWith("NO\"", game.Show(text).Trim());
+            game.Do("click " + button);
+            Assert.EndsWith("YES\"", game.Show(text).Trim());
+        }
+
+        Assert.Contains("MatchSimPnl", game.Show("TestPnl"));
+        game.Do("click AlwaysDraw", "click AlwaysLose", "click None", "click None");
+        Assert.Contains("None  [x]", game.Show("TestPnl"));
+        Assert.False((bool)App.Settings.Local.Sim.IsUserAlwaysLose.Value);
+        game.Do("click OtherResult", "type OtherResultMine = 4", "type OtherResultOppo = 2", "click OtherResultSaveBtn");
+        game.Do("type AddCoinInput = 75", "click AddCoinBtn");
+        Assert.Equal("CoinLabel  \"75\"", game.Coins());
+        game.Player.Run(new StringReader(string.Empty));
+
+        var again = new Game(game.DataPath);
+        var panel = again.Show("TestPnl");
+        Assert.Contains("OtherResult  [x]", panel);
+        Assert.Contains("OtherResultMine  input \"4\"", panel);
+        Assert.Contains("AlwaysDraw  [ ]", panel);
+        Assert.Equal("CoinLabel  \"75\"", again.Coins());
     }
 }

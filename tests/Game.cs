@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,10 +23,25 @@ public sealed class Game
         Application.temporaryCachePath = Path.Combine(DataPath, "cache");
         App.Vars.LastHomePnlSM = string.Empty;
         Player = new Player(_out, TextWriter.Null);
+        DropDeadListeners();
         if (start) Start();
     }
 
     public string DataPath { get; }
+
+    /// <summary>
+    /// Unity starts each play session with fresh statics; here the game's static events drop the
+    /// listeners of the scenes that earlier tests destroyed (an end-match popup keeps its own).
+    /// </summary>
+    private static void DropDeadListeners()
+    {
+        foreach (var type in typeof(App.EventManager).GetNestedTypes().Append(typeof(App.EventManager)))
+        foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static))
+        {
+            var value = (Delegate)field.GetValue(null);
+            field.SetValue(null, Delegate.Combine(value.GetInvocationList().Where(d => !(d.Target is UnityEngine.Object o) || o != null).ToArray()));
+        }
+    }
 
     public void Start()
     {
@@ -45,5 +62,45 @@ public sealed class Game
     public string Show(string path = "")
     {
         return Do("show " + path);
+    }
+
+    /// <summary>The row whose label shows text in the list at path: its own line and its children's.</summary>
+    public string Row(string path, string text)
+    {
+        var lines = Show(path).Split('\n');
+        var at = Array.FindIndex(lines, l => l.EndsWith("\"" + text + "\""));
+        Assert.True(at >= 0, text + " is not in " + path);
+        var indent = Indent(lines[at]);
+        while (Indent(lines[at]) >= indent) at--;
+        indent = Indent(lines[at]);
+        var end = at + 1;
+        while (end < lines.Length && Indent(lines[end]) > indent) end++;
+        return string.Join("\n", lines, at, end - at);
+    }
+
+    private static int Indent(string line)
+    {
+        return line.Length - line.TrimStart().Length;
+    }
+
+    /// <summary>Next into the match, Next to play it; returns the popups it leaves, then closes them.</summary>
+    public string PlayMatch()
+    {
+        Do("click NextBtn", "wait 0.2", "click NextBtn", "wait 5");
+        var popups = Show("PopupHolder");
+        ClosePopups();
+        return popups;
+    }
+
+    public void ClosePopups()
+    {
+        while (Show("PopupHolder").Contains("CloseButton  [button]")) Do("click PopupHolder/CloseButton", "wait 0.5");
+    }
+
+    /// <summary>The coins the canvas shows once its count has settled.</summary>
+    public string Coins()
+    {
+        Do("wait 1.2");
+        return Show("Canvas/CoinLabel").Trim();
     }
 }
