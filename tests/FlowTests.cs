@@ -247,4 +247,33 @@ public class FlowTests
         Assert.Contains("AlwaysDraw  [ ]", panel);
         Assert.Equal("CoinLabel  \"75\"", again.Coins());
     }
+
+    [Fact]
+    public void TheCrossPromoOverlayShowsSingleAndMultiPromosAndOpensTheirUrl()
+    {
+        var game = new Game();
+        var png = new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 64, 0, 0, 0, 32 };
+        Directory.CreateDirectory(game.DataPath);
+        File.WriteAllBytes(Path.Combine(game.DataPath, "a.png"), png);
+        var items = "[{\"Name\":\"Goal Rush\",\"ImageUrl\":\"file://" + game.DataPath + "/a.png\",\"AndroidPromoUrl\":\"https://example.com/rush\",\"Rate\":3.5}]";
+        var overlay = CrossPromoPopup.OverlayManager.Instance;
+
+        CrossPromoPopup.CrossPromoUtil.StorePromoSettings(Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Hashtable>("{\"is_cross_promo_enable\":false}"));
+        Assert.False((bool)CrossPromoPopup.CrossPromoSettings.IsCrossPromoEnable.Value);
+
+        overlay.StartCoroutine(overlay.IELoad(items, CrossPromoPopup.OverlayManager.PromoType.Single));
+        game.Do("wait 1.5");
+        var single = game.Show("OverlayCanvas");
+        Assert.Contains("MyImage  image 64x32", single);
+        Assert.Contains("Star4  image none #FFFFFF fill 0.50", single);
+        Assert.Contains("Star5  image none #FFFFFF  alpha 0.00", single);
+        Assert.Contains("OpenURL https://example.com/rush", game.Do("click PopupPromoSingle(Clone)/MyButton"));
+        game.Do("click OverlayCanvas/CloseButton", "wait 0.5");
+        Assert.DoesNotContain("PopupPromo", game.Show("OverlayCanvas"));
+
+        overlay.StartCoroutine(overlay.IELoad(items, CrossPromoPopup.OverlayManager.PromoType.Multiple));
+        game.Do("wait 1");
+        Assert.Contains("Name  \"Goal Rush\"", game.Show("OverlayCanvas"));
+        Assert.Contains("OpenURL https://example.com/rush", game.Do("click Goal Rush"));
+    }
 }
