@@ -200,13 +200,7 @@ public static class GameScene
     private static GameObject GroupStagePanel(Transform p)
     {
         var stage = Prefab<SGKGroupStageLoader>(p, "GroupStage");
-        stage.SGKTeamInfoPrefab = Template<SGKTeamInfoLoader>(stage, "SGKTeamInfoPrefab", info =>
-        {
-            info.MyImage = Own<Image>(info.gameObject);
-            Fill(info);
-            foreach (var stat in new[] { info.W, info.D, info.L, info.Pts, info.GD })
-                stat.transform.SetParent(info.StatsGroup, false);
-        });
+        stage.SGKTeamInfoPrefab = Template<SGKTeamInfoLoader>(stage, "SGKTeamInfoPrefab", info => info.MyImage = Own<Image>(info.gameObject));
         stage.SGKTeamInfoPrefab.SetActive(false);
         return stage.gameObject;
     }
@@ -221,13 +215,7 @@ public static class GameScene
     private static GameObject FiguresPanel(Transform p)
     {
         var figures = Prefab<SRRFiguresLoader>(p, "Figures");
-        figures.TableItemPrefab = Template<SRRTableItemLoader>(figures, "TableItemPrefab", row =>
-        {
-            row.MyImage = Own<Image>(row.gameObject);
-            Fill(row);
-            foreach (var stat in new[] { row.WinTxt, row.DrawTxt, row.LoseTxt, row.FTxt, row.ATxt, row.GDTxt, row.PtsTxt })
-                stat.transform.SetParent(row.StatsHolder, false);
-        });
+        figures.TableItemPrefab = Template<SRRTableItemLoader>(figures, "TableItemPrefab", row => row.MyImage = Own<Image>(row.gameObject));
         return figures.gameObject;
     }
 
