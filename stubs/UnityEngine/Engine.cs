@@ -89,14 +89,14 @@ namespace UnityEngine
                 Send(mb, "Awake");
             }
 
-            var enable = active && mb.enabled && mb.gameObject.appliedActive;
+            var enable = active && mb.enabled;
             if (enable != mb.enableCalled)
             {
                 mb.enableCalled = enable;
                 Send(mb, enable ? "OnEnable" : "OnDisable");
             }
 
-            if (!mb.gameObject.appliedActive) StopCoroutines(mb);
+            if (!active) StopCoroutines(mb);
         }
 
         internal static Object Clone(Object original)

@@ -140,11 +140,6 @@ namespace UnityEngine
             return components.OfType<T>().ToArray();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return components.FirstOrDefault(type.IsInstanceOfType);
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -221,11 +216,6 @@ namespace UnityEngine
             var method = GetType().GetMethod(methodName, Engine.InstanceFlags, null, Type.EmptyTypes, null);
             if (method == null) throw new MissingMethodException(GetType().Name, methodName);
             return StartCoroutine((IEnumerator)method.Invoke(this, null));
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
         }
 
         public static void print(object message)

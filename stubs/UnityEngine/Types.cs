@@ -34,31 +34,6 @@ namespace UnityEngine
         {
             return new Vector2(v.x, v.y);
         }
-
-        public static bool operator ==(Vector2 a, Vector2 b)
-        {
-            return a.x == b.x && a.y == b.y;
-        }
-
-        public static bool operator !=(Vector2 a, Vector2 b)
-        {
-            return !(a == b);
-        }
-
-        public override bool Equals(object other)
-        {
-            return other is Vector2 v && this == v;
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(x, y);
-        }
-
-        public override string ToString()
-        {
-            return "(" + x.ToString("0.0") + ", " + y.ToString("0.0") + ")";
-        }
     }
 
     public struct Vector3
@@ -70,11 +45,6 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
             this.z = z;
-        }
-
-        public static Vector3 zero
-        {
-            get { return new Vector3(0f, 0f, 0f); }
         }
     }
 
@@ -190,11 +160,6 @@ namespace UnityEngine
         {
             return max <= min ? min : _random.Next(min, max);
         }
-
-        public static float Range(float min, float max)
-        {
-            return min + (float)_random.NextDouble() * (max - min);
-        }
     }
 
     public static class Time
@@ -283,20 +248,14 @@ namespace UnityEngine
         Normal, AnimatePhysics, UnscaledTime
     }
 
+    /// <summary>No animation is played: the parameters are taken and nothing moves.</summary>
     public sealed class Animator : Behaviour
     {
-        private readonly System.Collections.Generic.Dictionary<string, bool> _bools = new System.Collections.Generic.Dictionary<string, bool>();
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
 
         public void SetBool(string name, bool value)
         {
-            _bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return _bools.TryGetValue(name, out var value) && value;
         }
     }
 
