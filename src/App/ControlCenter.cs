@@ -509,18 +509,19 @@ namespace App
             int mine = match.TeamA.IsMine ? match.GoalA : match.GoalB;
             int theirs = match.TeamA.IsMine ? match.GoalB : match.GoalA;
             LanguageModel text = LanguageManager.Instance.CurModel;
+            EffectShootResultLoader.TextType result = EffectShootResultLoader.TextType.IsDraw;
+            string status = text.EffectText_Draw;
             if (mine > theirs)
             {
-                EffectUtils.LoadShootResult(EffectShootResultLoader.TextType.IsWon);
+                result = EffectShootResultLoader.TextType.IsWon;
+                status = text.EffectText_Win;
             }
             else if (mine < theirs)
             {
-                EffectUtils.LoadShootResult(EffectShootResultLoader.TextType.IsLose);
+                result = EffectShootResultLoader.TextType.IsLose;
+                status = text.EffectText_Lose;
             }
-            else
-            {
-                EffectUtils.LoadShootResult(EffectShootResultLoader.TextType.IsDraw);
-            }
+            EffectUtils.LoadShootResult(result);
 
             ProfileManager profileManager = ProfileManager.Instance;
             profileManager.LastGoalCount = mine;
@@ -538,7 +539,7 @@ namespace App
             profile.TotalMiss += profileManager.LastMissCount;
             profile.TotalSave += profileManager.LastSaveCount;
 
-            PopupUtils.LoadEndMatch(mine > theirs ? text.EffectText_Win : mine < theirs ? text.EffectText_Lose : text.EffectText_Draw);
+            PopupUtils.LoadEndMatch(status);
         }
 
         private void OnSelectEditMode()
