@@ -62,18 +62,18 @@ public static class GameScene
 
         Add<ColorPool>(root.transform, "ColorPool");
         var pool = Add<PrefabPool>(root.transform, "PrefabPool");
-        pool.EffectIncreaseCoin = Prefab<EffectIncreaseCoinLoader>(p, "EffectIncreaseCoin").gameObject;
+        pool.EffectIncreaseCoin = Add<EffectIncreaseCoinLoader>(p, "EffectIncreaseCoin").gameObject;
         pool.EffectIncreaseCoin.GetComponent<EffectIncreaseCoinLoader>().MyAnimation = Own<Animation>(pool.EffectIncreaseCoin);
         pool.EffectIncreaseCoin.GetComponent<Animation>().clip = new AnimationClip { length = 1f };
         pool.EffectIncreaseCoin_WorldSpace = Child(p, "EffectIncreaseCoin_WorldSpace");
-        var shootResult = Prefab<EffectShootResultLoader>(p, "EffectShootResult");
+        var shootResult = Add<EffectShootResultLoader>(p, "EffectShootResult");
         Fill(shootResult);
         shootResult.MyImageCG = Own<CanvasGroup>(shootResult.MyImage.gameObject);
         pool.EffectShootResult = shootResult.gameObject;
-        pool.PopupMessage = Prefab<PopupMessageLoader>(p, "PopupMessage").gameObject;
-        pool.PopupConfirm = Prefab<PopupConfirmLoader>(p, "PopupConfirm").gameObject;
-        pool.PopupConfirmExitLeague = Prefab<PopupConfirmExitLeague>(p, "PopupConfirmExitLeague").gameObject;
-        var settings = Prefab<PopupSettingsLoader>(p, "PopupSettings");
+        pool.PopupMessage = Add<PopupMessageLoader>(p, "PopupMessage").gameObject;
+        pool.PopupConfirm = Add<PopupConfirmLoader>(p, "PopupConfirm").gameObject;
+        pool.PopupConfirmExitLeague = Add<PopupConfirmExitLeague>(p, "PopupConfirmExitLeague").gameObject;
+        var settings = Add<PopupSettingsLoader>(p, "PopupSettings");
         Fill(settings);
         settings.ResumeBtnText.text = "Resume";
         settings.GuideBtnText.text = "Guide";
@@ -82,15 +82,15 @@ public static class GameScene
                      (settings.SoundBtnText, settings.SoundBtn), (settings.GuideBtnText, settings.GuideBtn), (settings.QuitBtnText, settings.QuitBtn) })
             label.transform.SetParent(button.transform, false);
         pool.PopupSettings = settings.gameObject;
-        pool.PopupGuide = Prefab<PopupGuideLoader>(p, "PopupGuide").gameObject;
-        pool.PopupEndMatch = Prefab<PopupEndMatchLoader>(p, "PopupEndMatch").gameObject;
-        pool.PopupEndLeague = Prefab<PopupEndLeagueLoader>(p, "PopupEndLeague").gameObject;
-        var matchInfo = Prefab<MatchInfoLoader>(p, "MatchInfo");
+        pool.PopupGuide = Add<PopupGuideLoader>(p, "PopupGuide").gameObject;
+        pool.PopupEndMatch = Add<PopupEndMatchLoader>(p, "PopupEndMatch").gameObject;
+        pool.PopupEndLeague = Add<PopupEndLeagueLoader>(p, "PopupEndLeague").gameObject;
+        var matchInfo = Add<MatchInfoLoader>(p, "MatchInfo");
         matchInfo.MyImage = Own<Image>(matchInfo.gameObject);
         pool.MatchInfo = matchInfo.gameObject;
-        pool.GreenKickIcon = Prefab<Image>(p, "GreenKickIcon").gameObject;
+        pool.GreenKickIcon = Add<Image>(p, "GreenKickIcon").gameObject;
         pool.GreenKickIcon.GetComponent<Image>().color = new Color(0f, 0.8f, 0f);
-        pool.RedKickIcon = Prefab<Image>(p, "RedKickIcon").gameObject;
+        pool.RedKickIcon = Add<Image>(p, "RedKickIcon").gameObject;
         pool.RedKickIcon.GetComponent<Image>().color = new Color(0.8f, 0f, 0f);
 
         var resources = Add<ResourcePool>(root.transform, "ResourcePool");
@@ -102,7 +102,7 @@ public static class GameScene
         Add<ProfileManager>(root.transform, "ProfileManager");
         Add<WeatherManager>(root.transform, "WeatherManager");
         Add<AudioManager>(root.transform, "AudioManager");
-        Add<MatchLoader>(root.transform, "MatchLoader").ConfettiPrefab = Prefab<Image>(p, "Confetti").gameObject;
+        Add<MatchLoader>(root.transform, "MatchLoader").ConfettiPrefab = Add<Image>(p, "Confetti").gameObject;
         Add<Goal>(root.transform, "Goal");
 
         var test = Add<TestPnlLoader>(c, "TestPnl");
@@ -116,11 +116,11 @@ public static class GameScene
         var overlay = Add<OverlayManager>(Child(root.transform, "OverlayCanvas").transform, "OverlayManager");
         overlay.PopupPromoSinglePrefab = PromoPopup<PopupPromoSingleLoader>(p, "PopupPromoSingle").gameObject;
         overlay.PopupPromoMultiPrefab = PromoPopup<PopupPromoMultiLoader>(p, "PopupPromoMulti").gameObject;
-        var promoChild = Prefab<PopupPromoMultiChildLoader>(p, "PopupPromoMultiChild");
+        var promoChild = Add<PopupPromoMultiChildLoader>(p, "PopupPromoMultiChild");
         promoChild.MyButton = Own<Button>(promoChild.gameObject);
         overlay.PopupPromoMultiChildPrefab = promoChild.gameObject;
-        overlay.PopupCloseButtonPrefab = Prefab<Button>(p, "PopupCloseButton").gameObject;
-        var stars = Prefab<PopupStarsLoader>(p, "PopupStars");
+        overlay.PopupCloseButtonPrefab = Add<Button>(p, "PopupCloseButton").gameObject;
+        var stars = Add<PopupStarsLoader>(p, "PopupStars");
         Fill(stars);
         for (var i = 1; i <= 5; i++)
             Own<CanvasGroup>(Add<Image>(stars.StarParent, "Star" + i).gameObject);
@@ -133,7 +133,7 @@ public static class GameScene
 
     private static GameObject LoadingPanel(Transform p)
     {
-        var loading = Prefab<LoadingPnlLoader>(p, "Loading");
+        var loading = Add<LoadingPnlLoader>(p, "Loading");
         Fill(loading);
         var fill = Add<Image>(loading.MySlider.transform, "Fill");
         ((RectTransform)fill.transform).sizeDelta = new Vector2(400f, 30f);
@@ -145,7 +145,7 @@ public static class GameScene
 
     private static GameObject HomePanel(Transform p)
     {
-        var home = Prefab<HomePnlLoader>(p, "Home");
+        var home = Add<HomePnlLoader>(p, "Home");
         home.ChapterPrefab = Template<ChapterLoader>(home, "ChapterPrefab", chapter =>
         {
             chapter.MyRT = (RectTransform)chapter.transform;
@@ -186,7 +186,7 @@ public static class GameScene
 
     private static GameObject TeamPanel(Transform p)
     {
-        var team = Prefab<TeamPnlLoader>(p, "Team");
+        var team = Add<TeamPnlLoader>(p, "Team");
         team.GroupTitlePrefab = Child(team.transform, "GroupTitlePrefab");
         Add<Text>(team.GroupTitlePrefab.transform, "Title");
         team.TeamItemPrefab = Template<TeamItemLoader>(team, "TeamItemPrefab", item =>
@@ -199,7 +199,7 @@ public static class GameScene
 
     private static GameObject GroupStagePanel(Transform p)
     {
-        var stage = Prefab<SGKGroupStageLoader>(p, "GroupStage");
+        var stage = Add<SGKGroupStageLoader>(p, "GroupStage");
         stage.SGKTeamInfoPrefab = Template<SGKTeamInfoLoader>(stage, "SGKTeamInfoPrefab", info => info.MyImage = Own<Image>(info.gameObject));
         stage.SGKTeamInfoPrefab.SetActive(false);
         return stage.gameObject;
@@ -207,21 +207,21 @@ public static class GameScene
 
     private static GameObject KnockoutPanel(Transform p)
     {
-        var knockout = Prefab<SGKKnockoutStageLoader>(p, "KnockoutStage");
+        var knockout = Add<SGKKnockoutStageLoader>(p, "KnockoutStage");
         knockout.CupPrefab = Template<Image>(knockout, "CupPrefab", cup => cup.color = new Color(1f, 0.8f, 0.1f));
         return knockout.gameObject;
     }
 
     private static GameObject FiguresPanel(Transform p)
     {
-        var figures = Prefab<SRRFiguresLoader>(p, "Figures");
+        var figures = Add<SRRFiguresLoader>(p, "Figures");
         figures.TableItemPrefab = Template<SRRTableItemLoader>(figures, "TableItemPrefab", row => row.MyImage = Own<Image>(row.gameObject));
         return figures.gameObject;
     }
 
     private static GameObject TopMenu(Transform p)
     {
-        var menu = Prefab<TopMenuLoader>(p, "TopMenu");
+        var menu = Add<TopMenuLoader>(p, "TopMenu");
         Fill(menu);
         for (var i = 1; i <= 15; i++)
         {
@@ -234,8 +234,8 @@ public static class GameScene
 
     private static GameObject CustomLeaguePanel(Transform p)
     {
-        var custom = Prefab<CustomLeaguePnlLoader_SRR>(p, "CustomLeague");
-        var item = Prefab<CustomLeagueTeamItemLoader_SRR>(p, "CustomTeamItem");
+        var custom = Add<CustomLeaguePnlLoader_SRR>(p, "CustomLeague");
+        var item = Add<CustomLeagueTeamItemLoader_SRR>(p, "CustomTeamItem");
         item.MyImg = Own<Image>(item.gameObject);
         item.MyBtn = Own<Button>(item.gameObject);
         custom.TeamItemPrefab = item.gameObject;
@@ -252,7 +252,7 @@ public static class GameScene
 
     private static T PromoPopup<T>(Transform p, string name) where T : CrossPromoPopup.PopupLoader
     {
-        var popup = Prefab<T>(p, name);
+        var popup = Add<T>(p, name);
         popup.MyCanvasGroup = Own<CanvasGroup>(popup.gameObject);
         Own<Animator>(popup.gameObject);
         return popup;
@@ -268,11 +268,6 @@ public static class GameScene
     private static T Add<T>(Transform parent, string name) where T : Component
     {
         return Child(parent, name).AddComponent<T>();
-    }
-
-    private static T Prefab<T>(Transform prefabs, string name) where T : Component
-    {
-        return Add<T>(prefabs, name);
     }
 
     private static T Own<T>(GameObject go) where T : Component
