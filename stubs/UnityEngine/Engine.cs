@@ -141,7 +141,7 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(InstanceFlags | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+                    if (f.IsInitOnly) continue;
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType))
                     {
