@@ -111,6 +111,8 @@ public static class GameScene
         results.allowSwitchOff = false;
         foreach (var toggle in new[] { test.AlwaysWin, test.AlwaysDraw, test.AlwaysLose, test.OtherResult, test.None })
             toggle.group = results;
+        foreach (var part in new Component[] { test.AlwaysWin, test.AlwaysDraw, test.AlwaysLose, test.OtherResult, test.None, test.OtherResultMine, test.OtherResultOppo, test.OtherResultSaveBtn })
+            part.transform.SetParent(test.MatchSimPnl, false);
         test.None.isOn = true;
 
         var overlay = Add<OverlayManager>(Child(root.transform, "OverlayCanvas").transform, "OverlayManager");

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>One short test a job, through the scene that example/ builds, driven as a user drives it.</summary>
@@ -77,7 +79,7 @@ public class FlowTests
     public void ATournamentRunsThroughGroupsAndKnockoutsToItsEndPopup()
     {
         var game = new Game();
-        game.Do("click AlwaysWin", "click 3. Golden Goal", "click Euro 1992", "click NextBtn", "wait 2", "click Denmark", "click NextBtn", "wait 2");
+        game.Do("click MatchSimBtn", "click AlwaysWin", "click 3. Golden Goal", "click Euro 1992", "click NextBtn", "wait 2", "click Denmark", "click NextBtn", "wait 2");
         for (var round = 0; round < 3; round++)
         {
             Assert.Contains("GroupName  \"Group 1\"", game.Show("GroupStage(Clone)"));
@@ -102,15 +104,37 @@ public class FlowTests
     }
 
     [Fact]
+    public void ATournamentLostInTheGroupsEndsOnePlaceBelowTheTeamsThatGoOn()
+    {
+        var game = new Game();
+        game.Do("click MatchSimBtn", "click AlwaysLose", "click Euro 2016", "click NextBtn", "wait 2", "click Switzerland", "click NextBtn", "wait 2");
+        game.PlayMatch();
+        game.Do("click NextBtn", "wait 1");
+        game.PlayMatch();
+        game.Do("click NextBtn", "wait 1");
+        Assert.Contains("Message  \"You finished in position 17.\"", game.PlayMatch());
+    }
+
+    [Fact]
     public void ASeasonRunsRoundByRoundToItsEndPopup()
     {
         var game = new Game();
+        game.Do("click MatchSimBtn", "click OtherResult", "type OtherResultMine = 3", "type OtherResultOppo = 0", "click OtherResultSaveBtn");
         game.Do("click HeaderBtn_2", "click Premier League 2016-17", "click NextBtn", "wait 2", "click Arsenal", "click NextBtn", "wait 2");
         Assert.Contains("PositionTxt  \"#\"", game.Show("Figures(Clone)"));
-        game.PlayMatch();
+        var round1 = game.Show("Figures(Clone)/MatchesHolder");
+        Assert.Contains("GoalTxt  \"3\"\n    SavedTxt  \"5\"\n    MissedTxt  \"2\"", game.PlayMatch());
+        Assert.Equal(new[] { "3 green 2 red", "0 green 5 red" }, KickMarkers(game).OrderByDescending(x => x));
         game.Do("click NextBtn", "wait 1");
         Assert.Matches("PosStatusIcon  image (Up|Down|Same)Rank", game.Show("Figures(Clone)/TableHolder"));
-        game.Do("click BackBtn", "wait 0.3", "click QuitBtn", "wait 3");
+        var played = game.Show("Figures(Clone)/MatchesHolder");
+        Assert.Equal(Regex.Replace(round1, "Goal(A|B)  \"\"", ""), Regex.Replace(played, "Goal(A|B)  \"\\d+\"", ""));
+        Assert.DoesNotContain("\"\"", played);
+
+        game.Do("type OtherResultMine = 6", "type OtherResultOppo = 7", "click OtherResultSaveBtn");
+        Assert.Contains("GoalTxt  \"6\"\n    SavedTxt  \"0\"\n    MissedTxt  \"1\"", game.PlayMatch());
+        Assert.Equal(new[] { "7 green 0 red", "6 green 1 red" }, KickMarkers(game).OrderByDescending(x => x));
+        game.Do("click NextBtn", "wait 1", "click BackBtn", "wait 0.3", "click QuitBtn", "wait 3");
 
         game.Do("click TournamentSimBtn", "click AlwaysWin", "click Premier League 2016-17", "click NextBtn", "wait 2", "click Chelsea", "click NextBtn", "wait 2");
         Assert.Contains("NameTxt  \"Chelsea\"", game.Show("Figures(Clone)/TableHolder"));
@@ -120,6 +144,32 @@ public class FlowTests
         Assert.Contains("CupCountTxt  \"1\"", game.Row("Content_2", "Premier League 2016-17"));
         Assert.Contains("RequiredCoin  \"200\"", game.Row("Content_2", "La Liga 2016-17"));
         Assert.DoesNotContain("alpha", game.Row("Content_2", "La Liga 2016-17"));
+    }
+
+    /// <summary>Each side's markers on the score bar, left then right.</summary>
+    private static string[] KickMarkers(Game game)
+    {
+        return game.Show("TopMenu(Clone)").Split("RightHolder")
+            .Select(side => Regex.Matches(side, "GreenKick").Count + " green " + Regex.Matches(side, "RedKick").Count + " red").ToArray();
+    }
+
+    [Fact]
+    public void TheDefaultTeamsSimulatedSeasonOpensAtItsLastRound()
+    {
+        var file = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Data", "team_default.txt");
+        File.WriteAllText(file, "ars");
+        try
+        {
+            var game = new Game();
+            game.Do("click TournamentSimBtn", "click HeaderBtn_2", "click Premier League 2016-17", "click NextBtn", "wait 2");
+            var arsenal = game.Row("Figures(Clone)/TableHolder", "Arsenal");
+            var played = Regex.Matches(arsenal, "(Win|Draw|Lose)Txt  \"(\\d+)\"").Sum(m => int.Parse(m.Groups[2].Value));
+            Assert.Equal(37, played);
+        }
+        finally
+        {
+            File.WriteAllText(file, string.Empty);
+        }
     }
 
     [Theory]
@@ -172,8 +222,14 @@ public class FlowTests
         game.Do("type LeagueNameTxt = Cup Three", "click NextBtn", "wait 0.3", "click BackBtn", "wait 3");
         Assert.Contains("ProgressSlider", game.Row("Content_2", "Cup Three"));
 
-        game.Do("click Cup Three/EditBtn", "wait 1", "click DeleteBtn", "wait 0.3", "click YesBtn", "wait 3");
-        Assert.DoesNotContain("Cup Three", game.Show("Content_2"));
+        game.Do("click Cup Three", "click NextBtn", "wait 2", "click BackBtn", "wait 0.3", "click QuitBtn", "wait 3");
+        game.Do("click Cup Three/EditBtn", "wait 1", "type LeagueNameTxt = Cup Four", "click NextBtn", "wait 0.3", "click BackBtn", "wait 3");
+        Assert.DoesNotContain("ProgressBarArea", game.Row("Content_2", "Cup Four"));
+        game.Do("click Cup Four", "click NextBtn", "wait 2");
+        Assert.StartsWith("Team(Clone)", game.Show("Team(Clone)"));
+
+        game.Do("click BackBtn", "wait 3", "click Cup Four/EditBtn", "wait 1", "click DeleteBtn", "wait 0.3", "click YesBtn", "wait 3");
+        Assert.DoesNotContain("Cup Four", game.Show("Content_2"));
     }
 
     [Fact]
@@ -212,7 +268,7 @@ public class FlowTests
         game.Do("wait 4");
         Assert.Contains("GoalA  \"\"", game.Show("GroupStage(Clone)/MatchesHolder"));
 
-        game.Do("click AlwaysWin", "click NextBtn", "wait 0.2", "click NextBtn", "wait 5", "click WatchVideoBtn");
+        game.Do("click MatchSimBtn", "click AlwaysWin", "click NextBtn", "wait 0.2", "click NextBtn", "wait 5", "click WatchVideoBtn");
         Assert.Contains("WatchVideoBtn  [button]", game.Show("PopupHolder"));
         var coins = int.Parse(game.Show("Popup/CoinTxt").Split('"')[1]);
         game.Do("click IOVSBtn", "click WatchVideoBtn");
@@ -224,6 +280,7 @@ public class FlowTests
     public void TheTestPanelSwitchesResultsAndAddsCoins()
     {
         var game = new Game();
+        Assert.DoesNotContain("AlwaysWin", game.Show("TestPnl"));
         foreach (var (button, text) in new[] { ("TournamentSimBtn", "TournamentSimTxt"), ("MatchSimBtn", "MatchSimTxt"), ("IKNSBtn", "IKNSText"), ("IOVSBtn", "IOVSText"), ("IESBtn", "IESText") })
         {
             Assert.EndsWith("NO\"", game.Show(text).Trim());
@@ -231,7 +288,7 @@ public class FlowTests
             Assert.EndsWith("YES\"", game.Show(text).Trim());
         }
 
-        Assert.Contains("MatchSimPnl", game.Show("TestPnl"));
+        Assert.Contains("MatchSimPnl\n    AlwaysWin  [ ]", game.Show("TestPnl"));
         game.Do("click AlwaysDraw", "click AlwaysLose", "click None", "click None");
         Assert.Contains("None  [x]", game.Show("TestPnl"));
         Assert.False((bool)App.Settings.Local.Sim.IsUserAlwaysLose.Value);
@@ -246,6 +303,8 @@ public class FlowTests
         Assert.Contains("OtherResultMine  input \"4\"", panel);
         Assert.Contains("AlwaysDraw  [ ]", panel);
         Assert.Equal("CoinLabel  \"75\"", again.Coins());
+        again.Do("click MatchSimBtn");
+        Assert.DoesNotContain("OtherResult", again.Show("TestPnl"));
     }
 
     [Fact]

@@ -241,6 +241,10 @@ namespace App
                     }
                     else
                     {
+                        if (CurGameMode == GameMode.SRR && (MySRRManager.CurRound == null || MySRRManager.CurRound.IsDone))
+                        {
+                            MySRRManager.SetRound();
+                        }
                         _cSM = SMState.SMMatch;
                     }
                 }
@@ -435,6 +439,10 @@ namespace App
                 else if (!string.IsNullOrEmpty(MySRRManager.CurTeamId))
                 {
                     yield return StartCoroutine(MySRRManager.IEInitLeagueByDefaultTeam());
+                    if ((bool)Settings.Local.Sim.IsLeagueSimulated.Value)
+                    {
+                        AppUtils.SimulateSRRLeague(MySRRManager.CurLeague);
+                    }
                     yield return StartCoroutine(IEEnterLeague());
                 }
                 else
@@ -470,7 +478,8 @@ namespace App
         }
 
         /// <summary>
-        /// Runs the manager's update, and moves it on to the next stage or round it has reached.
+        /// Runs the manager's update, and moves SGK on to the next stage it has reached; the next SRR
+        /// round is set when Next leaves the round just shown.
         /// </summary>
         private IEnumerator IEUpdateLeague()
         {
@@ -487,23 +496,17 @@ namespace App
             else
             {
                 yield return StartCoroutine(MySRRManager.IEUpdate());
-                if (MySRRManager.CurRound == null || MySRRManager.CurRound.IsDone)
-                {
-                    MySRRManager.SetRound();
-                }
             }
         }
 
         private void PlayMatch(Match match, TopMenuLoader topMenu)
         {
             AppUtils.SimulateMatch(match);
-            for (int i = 0; i < match.GoalA; i++)
+            int kicks = Mathf.Max(5, Mathf.Max(match.GoalA, match.GoalB));
+            for (int i = 0; i < kicks; i++)
             {
-                topMenu.UpdateGoal(TopMenuLoader.Position.Left, true);
-            }
-            for (int i = 0; i < match.GoalB; i++)
-            {
-                topMenu.UpdateGoal(TopMenuLoader.Position.Right, true);
+                topMenu.UpdateGoal(TopMenuLoader.Position.Left, i < match.GoalA);
+                topMenu.UpdateGoal(TopMenuLoader.Position.Right, i < match.GoalB);
             }
 
             int mine = match.TeamA.IsMine ? match.GoalA : match.GoalB;
@@ -525,8 +528,8 @@ namespace App
 
             ProfileManager profileManager = ProfileManager.Instance;
             profileManager.LastGoalCount = mine;
-            profileManager.LastMissCount = Mathf.Max(0, 5 - mine);
-            profileManager.LastSaveCount = Mathf.Max(0, 5 - theirs);
+            profileManager.LastMissCount = kicks - mine;
+            profileManager.LastSaveCount = kicks - theirs;
             profileManager.LastCoin = 10 * mine;
             EventManager.IncreaseCoin(profileManager.LastCoin);
             EffectUtils.IncreaseCoin_InGame(profileManager.LastCoin.ToString());
@@ -567,12 +570,13 @@ namespace App
 
         /// <summary>
         /// The place is the round's last one: in a knockout round, one more than its matches; after
-        /// the groups, one more than the qualified teams.
+        /// the groups, one more than the teams that go on: the top two of each group and the
+        /// third-placed teams taken for the playoffs.
         /// </summary>
         private void OnSGKFailedToAdvanceStage()
         {
             int place = MySGKManager.CurStage == SGKManager.Stage.Group
-                ? MySGKManager.CurLeague.GetAllTeams().Count(x => x.IsQualified) + 1
+                ? MySGKManager.CurLeague.GetAllTeams().Count(x => x.IsQualified && !x.IsPlayoff) + MySGKManager.PlayoffTeamCount + 1
                 : MySGKManager.CurMatches.Count + 1;
             PopupUtils.LoadEndLeague(0, place);
             _isLeagueEnded = true;

@@ -401,8 +401,8 @@ namespace App
 
         /// <summary>
         /// Create registers a new id and writes the definition; Edit overwrites name and teams;
-        /// LimitedEdit renames both the saved progress and the stored definition so they keep the
-        /// same name.
+        /// LimitedEdit renames the saved progress, where there is any, and the stored definition so
+        /// they keep the same name.
         /// </summary>
         public void Save()
         {
@@ -438,7 +438,10 @@ namespace App
 
                 case CustomMode.LimitedEdit:
                     _srrLeague.Name = LeagueNameTxt.text;
-                    ExtendedPlayerPrefs.SetString("saved_data_" + _srrLeague.Id, Newtonsoft.Json.JsonConvert.SerializeObject(_srrLeague));
+                    if (_srrLeague.HasSavedData())
+                    {
+                        ExtendedPlayerPrefs.SetString("saved_data_" + _srrLeague.Id, Newtonsoft.Json.JsonConvert.SerializeObject(_srrLeague));
+                    }
 
                     var customLeagueName = "saved_custom_data_" + _srrLeague.Id;
                     var customData = ExtendedPlayerPrefs.GetString(customLeagueName, string.Empty);

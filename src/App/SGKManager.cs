@@ -58,6 +58,8 @@ namespace App
 
 		public bool CanPlayOffs { get; private set; }
 
+		public int PlayoffTeamCount => _playoffTeams.Count;
+
 		public List<Match> CurMatches { get; private set; }
 
 		private void OnEnable()
