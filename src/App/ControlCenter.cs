@@ -438,12 +438,7 @@ namespace App
                 }
                 else if (!string.IsNullOrEmpty(MySRRManager.CurTeamId))
                 {
-                    yield return StartCoroutine(MySRRManager.IEInitLeagueByDefaultTeam());
-                    if ((bool)Settings.Local.Sim.IsLeagueSimulated.Value)
-                    {
-                        AppUtils.SimulateSRRLeague(MySRRManager.CurLeague);
-                    }
-                    yield return StartCoroutine(IEEnterLeague());
+                    yield return StartCoroutine(IEStartNewLeague());
                 }
                 else
                 {
@@ -460,9 +455,17 @@ namespace App
             }
             else
             {
-                MySRRManager.InitLeagueByDefault();
-                MySRRManager.InitRounds();
-                MySRRManager.SetMyTeam();
+                // A default team skips the team panel, so its league starts on that team.
+                if (!string.IsNullOrEmpty(MySRRManager.CurTeamId))
+                {
+                    yield return StartCoroutine(MySRRManager.IEInitLeagueByDefaultTeam());
+                }
+                else
+                {
+                    MySRRManager.InitLeagueByDefault();
+                    MySRRManager.InitRounds();
+                    MySRRManager.SetMyTeam();
+                }
                 if ((bool)Settings.Local.Sim.IsLeagueSimulated.Value)
                 {
                     AppUtils.SimulateSRRLeague(MySRRManager.CurLeague);
