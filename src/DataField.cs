@@ -11,7 +11,7 @@ public class DataField
         this.DefaultValue = defaultValue;
         this.ReadOnly = readOnly;
         // A field built with a null default is forced read-only, so its value lives in memory and
-        // never in preferences.
+        // never in preferences; it reads as the type of the value it is given.
         if (defaultValue != null)
             this.Type = defaultValue.GetType();
         else
@@ -24,6 +24,8 @@ public class DataField
         this.Key = key;
         this.Type = type;
         this.ReadOnly = readOnly;
+        // The type's own default: 0, 0f or false for the value types.
+        this.DefaultValue = type.IsValueType ? Activator.CreateInstance(type) : null;
     }
 
     public string Key { get; set; }
@@ -54,16 +56,16 @@ public class DataField
     public override string ToString()
     {
         return string.Format("[DataFiled: Key={0}, Type={1}, DefaultValue={2}, Value={3}]", Key, Type, DefaultValue,
-            (Type == null) ? "Undefine" : Key);
+            (Type == null) ? "Undefine" : Value);
     }
 
     private object GetValue()
     {
-        var type = this.Type;
-        var key = this.Key;
-
         if (this._Value == null)
             this._Value = DefaultValue;
+
+        var type = this.Type ?? this._Value?.GetType();
+        var key = this.Key;
 
         if (type == typeof (string))
         {
@@ -77,10 +79,10 @@ public class DataField
         {
             if (this.ReadOnly)
             {
-                // The default is the fallback, but TryParse sets the output to zero on failure, so
-                // an unparsable value reads as 0.
-                var i = (int) this.DefaultValue;
-                int.TryParse(_Value.ToString(), out i);
+                // The default is the fallback for an unparsable value.
+                int i;
+                if (!int.TryParse(_Value.ToString(), out i))
+                    i = (int) this.DefaultValue;
                 return i;
             }
             
@@ -91,8 +93,9 @@ public class DataField
         {
             if (this.ReadOnly)
             {
-                var f = (float) this.DefaultValue;
-                float.TryParse(_Value.ToString(), out f);
+                float f;
+                if (!float.TryParse(_Value.ToString(), out f))
+                    f = (float) this.DefaultValue;
                 return f;
             }
             
@@ -103,8 +106,9 @@ public class DataField
         {
             if (this.ReadOnly)
             {
-                var b = (bool) this.DefaultValue;
-                bool.TryParse(_Value.ToString(), out b);
+                bool b;
+                if (!bool.TryParse(_Value.ToString(), out b))
+                    b = (bool) this.DefaultValue;
                 return b;
             }
             

@@ -53,29 +53,29 @@ public class TestPnlLoader : MonoBehaviour
         MatchSimPnl.gameObject.SetActive(false);
 
         // The four result toggles are exclusive in settings. Every change clears all flags, then
-        // sets this one. The flag is set true even when the toggle is switched off.
+        // sets this one to the toggle's state.
         AlwaysWin.onValueChanged.AddListener(a =>
         {
             ResetToggleValue();
-            App.Settings.Local.Sim.IsUserAlwaysWin.Value = true;
+            App.Settings.Local.Sim.IsUserAlwaysWin.Value = a;
         });
 
         AlwaysDraw.onValueChanged.AddListener(a =>
         {
             ResetToggleValue();
-            App.Settings.Local.Sim.IsUserAlwaysDraw.Value = true;
+            App.Settings.Local.Sim.IsUserAlwaysDraw.Value = a;
         });
 
         AlwaysLose.onValueChanged.AddListener(a =>
         {
             ResetToggleValue();
-            App.Settings.Local.Sim.IsUserAlwaysLose.Value = true;
+            App.Settings.Local.Sim.IsUserAlwaysLose.Value = a;
         });
 
         OtherResult.onValueChanged.AddListener(a =>
         {
             ResetToggleValue();
-            App.Settings.Local.Sim.IsUsingOtherResult.Value = true;
+            App.Settings.Local.Sim.IsUsingOtherResult.Value = a;
         });
 
         OtherResultSaveBtn.onClick.AddListener(() =>
@@ -199,10 +199,11 @@ public class TestPnlLoader : MonoBehaviour
 
     private void AddCoin()
     {
-        // Any non-integer input, including a leading '+', makes int.Parse throw. Negative numbers
-        // pass through to IncreaseCoin.
-        if (AddCoinInput.text != string.Empty)
-            EventManager.IncreaseCoin(int.Parse(AddCoinInput.text));
+        // Input that is not a whole number in int range adds nothing. Negative numbers pass
+        // through to IncreaseCoin.
+        int coin;
+        if (int.TryParse(AddCoinInput.text, out coin))
+            EventManager.IncreaseCoin(coin);
     }
 
     #endregion

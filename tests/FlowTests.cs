@@ -67,6 +67,10 @@ public class FlowTests
         game.Do("click Euro 2016", "click NextBtn", "wait 2");
         var teams = game.Show("Team(Clone)/Content");
         Assert.Contains("Title  \"Group F\"", teams);
+        var panel = UnityEngine.Object.FindObjectsOfType<App.TeamPnlLoader>().Single();
+        panel.StartCoroutine(panel.IEInit());
+        game.Do("wait 2");
+        Assert.Equal(teams, game.Show("Team(Clone)/Content")); // a second init lists the teams again
         game.Do("click NextBtn", "click Switzerland");
         Assert.Contains("#D93333", game.Row("Team(Clone)/Content", "Switzerland"));
         game.Do("click NextBtn", "wait 2");
@@ -84,6 +88,8 @@ public class FlowTests
         {
             Assert.Contains("GroupName  \"Group 1\"", game.Show("GroupStage(Clone)"));
             Assert.Contains("\"YOU WIN!\"", game.PlayMatch());
+            // the closed end-match popup no longer listens to UnloadPopup
+            Assert.DoesNotContain(App.EventManager.UnloadPopup.GetInvocationList(), d => d.Target is UnityEngine.Object o && o == null);
             game.Do("click NextBtn", "wait 1");
         }
 
@@ -154,7 +160,7 @@ public class FlowTests
     }
 
     [Fact]
-    public void TheDefaultTeamsSimulatedSeasonOpensAtItsLastRound()
+    public void TheDefaultTeamsLeaguesAreOfferedAndItsSimulatedSeasonOpensAtItsLastRound()
     {
         var file = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Data", "team_default.txt");
         File.WriteAllText(file, "ars");
@@ -165,6 +171,12 @@ public class FlowTests
             var arsenal = game.Row("Figures(Clone)/TableHolder", "Arsenal");
             var played = Regex.Matches(arsenal, "(Win|Draw|Lose)Txt  \"(\\d+)\"").Sum(m => int.Parse(m.Groups[2].Value));
             Assert.Equal(37, played);
+
+            // La Liga's required Premier League is not offered to a Real Madrid edition: the coins decide.
+            File.WriteAllText(file, "rma");
+            game = new Game();
+            game.Do("click HeaderBtn_2");
+            Assert.Contains("RequiredCoin  \"200\"", game.Row("Content_2", "La Liga 2016-17"));
         }
         finally
         {
@@ -230,6 +242,24 @@ public class FlowTests
 
         game.Do("click BackBtn", "wait 3", "click Cup Four/EditBtn", "wait 1", "click DeleteBtn", "wait 0.3", "click YesBtn", "wait 3");
         Assert.DoesNotContain("Cup Four", game.Show("Content_2"));
+    }
+
+    [Fact]
+    public void ACustomLeagueOpensForEditWithoutTheUsersTeamOnceTheCountryChanges()
+    {
+        var game = new Game();
+        App.UserData.Country.Value = "DE";
+        game.Do("type AddCoinInput = 500", "click AddCoinBtn", "click HeaderBtn_2", "click CreateCustomLeagueBtn_SRR", "wait 1");
+        game.Do("type LeagueNameTxt = Home Cup", "click AvailableTeamsHolder/Germany", "click RandomBtn", "click NextBtn", "wait 0.3", "click YesBtn", "wait 3");
+        App.UserData.Country.Value = "FR";
+        game.Do("click Home Cup/EditBtn", "wait 1");
+        Assert.Contains("\"Selected teams: 19/20\"", game.Show("CustomInfoLbl_1"));
+        Assert.DoesNotContain("Germany", game.Show("CustomLeague(Clone)"));
+
+        var editor = UnityEngine.Object.FindObjectsOfType<App.CustomLeaguePnlLoader_SRR>().Single();
+        editor.StartCoroutine(editor.IEInit());
+        game.Do("wait 1");
+        Assert.Equal(2, editor.Filters.Count); // one a team file, on every init
     }
 
     [Fact]

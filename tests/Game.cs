@@ -31,7 +31,7 @@ public sealed class Game
 
     /// <summary>
     /// Unity starts each play session with fresh statics; here the game's static events drop the
-    /// listeners of the scenes that earlier tests destroyed (an end-match popup keeps its own).
+    /// listeners of the scenes that earlier tests destroyed.
     /// </summary>
     private static void DropDeadListeners()
     {

@@ -104,6 +104,7 @@ public class LeagueRuleTests
     {
         var game = new Game(start: false);
         UnityEngine.Random.InitState(2);
+        Settings.Local.Sim.IsLeagueSimulated.Value = true; // with no round finished yet, the first is set
         var srr = NewSeason();
         var league = srr.CurLeague;
         var positions = new List<int>();
@@ -143,9 +144,9 @@ public class LeagueRuleTests
     }
 
     /// <summary>A league picked, its groups filled and a team chosen, as the home list and TeamPnl do.</summary>
-    private static SGKManager NewCup(string leagueId)
+    private static SGKManager NewCup(string leagueId, SGKManager sgk = null)
     {
-        var sgk = new GameObject("sgk").AddComponent<SGKManager>();
+        sgk = sgk ?? new GameObject("sgk").AddComponent<SGKManager>();
         sgk.StartCoroutine(sgk.IEInitData());
         sgk.SelectLeague(sgk.FindLeague(leagueId));
         sgk.SetTeamToGroups();
@@ -244,6 +245,31 @@ public class LeagueRuleTests
 
         Assert.All(league.Rounds, r => Assert.True(r.IsDone));
         Assert.True(league.Rounds.Last().Matches.Single().GetWinner().IsMine);
+    }
+
+    [Fact]
+    public void ASecondCupOnTheSameManagerStartsInItsGroupsWithItsOwnStages()
+    {
+        var game = new Game(start: false);
+        UnityEngine.Random.InitState(1);
+        Settings.Local.Sim.IsUserAlwaysWin.Value = true;
+        bool completed = false, failed = false;
+        Action complete = () => completed = true;
+        EventManager.SGK.CompleteLeague += complete;
+        try
+        {
+            var sgk = NewCup("euro-1992");
+            PlayCup(game, sgk, ref completed, ref failed);
+            Assert.True(completed);
+            completed = false;
+            NewCup("euro-2012", sgk);
+            Assert.Equal(Stage.Group, sgk.CurStage);
+            Assert.Equal("Group|QuarterFinals 4|SemiFinals 2|Final 1", string.Join("|", PlayCup(game, sgk, ref completed, ref failed)));
+        }
+        finally
+        {
+            EventManager.SGK.CompleteLeague -= complete;
+        }
     }
 
     [Theory]

@@ -154,6 +154,13 @@ public class RuleTests
 
         b.Value = "False";
         Assert.Equal(0, PlayerPrefs.GetInt("rule_bool"));
+
+        // A field built from a type reads that type's default until it is given a value.
+        var typed = new DataField("rule_typed_int", typeof(int));
+        Assert.Equal((0, 0f, false), ((int)typed.Value, (float)new DataField("rule_typed_float", typeof(float)).Value,
+            (bool)new DataField("rule_typed_bool", typeof(bool), readOnly: true).Value));
+        typed.Value = 7;
+        Assert.Equal(7, PlayerPrefs.GetInt("rule_typed_int"));
     }
 
     [Fact]
@@ -177,11 +184,14 @@ public class RuleTests
         ri.Value = "abc";
         rf.Value = "abc";
         rb.Value = "abc";
-        Assert.Equal((0, 0f, false), ((int)ri.Value, (float)rf.Value, (bool)rb.Value)); // TryParse's zero
+        Assert.Equal((5, 1.5f, true), ((int)ri.Value, (float)rf.Value, (bool)rb.Value)); // the defaults
         foreach (var key in new[] { "rule_null", "rule_ro_int", "rule_ro_float", "rule_ro_bool", "rule_ro_string" })
             Assert.False(PlayerPrefs.HasKey(key), key);
 
-        Assert.Throws<NotImplementedException>(() => none.Value);
+        Assert.Equal("x", none.Value); // a null default reads as the value it is given
+        none.Value = 3;
+        Assert.Equal(3, none.Value);
+        Assert.Throws<NotImplementedException>(() => new DataField("rule_null_unset").Value);
         Assert.Throws<NotImplementedException>(() => new DataField("rule_double", 1.5d).Value);
     }
 

@@ -221,8 +221,10 @@ namespace App
                     {
                         // The user's team is added to the list in IEReset, so it can also match a
                         // stored id here.
+                        // A stored team no longer in the list, such as a user's team from another
+                        // country, is left out.
                         CustomLeagueTeamItemLoader_SRR item = _allLoaders.FirstOrDefault(x => x.MyTeam.Id == id);
-                        Select(item);
+                        if (item != null) Select(item);
                     }
                     break;
 
@@ -234,7 +236,7 @@ namespace App
                     foreach (string id in teamIds2)
                     {
                         CustomLeagueTeamItemLoader_SRR item = _allLoaders.FirstOrDefault(x => x.MyTeam.Id == id);
-                        Select(item);
+                        if (item != null) Select(item);
                     }
 
                     CustomInfoLbl_1.gameObject.SetActive(false);
@@ -330,7 +332,8 @@ namespace App
             {
                 foreach (CustomLeagueTeamItemLoader_SRR loader in _shuffleLoaders)
                 {
-                    Select(loader);
+                    // A random pick the user has deselected since stays deselected.
+                    if (loader.IsSelected) Select(loader);
                 }
 
                 _shuffleLoaders.Clear();
@@ -499,7 +502,7 @@ namespace App
 
         /// <summary>
         /// Builds one Filter per team file under Data/Custom/Teams, yielding a frame per file; the
-        /// id is the asset name.
+        /// id is the asset name. Each init builds the list afresh.
         /// </summary>
         private IEnumerator IESetFilters()
         {
@@ -507,6 +510,7 @@ namespace App
             {
                 _filters = new List<Filter>();
             }
+            _filters.Clear();
 
             List<Filter> result = new List<Filter>();
 

@@ -168,7 +168,8 @@ namespace App
                 }),
                 "easetype", iTween.EaseType.linear));
 
-            while (isACompleted == false && isBCompleted == false)
+            // The 1 s image fade-out outlasts the text, so both are awaited.
+            while (isACompleted == false || isBCompleted == false)
             {
                 yield return null;
             }

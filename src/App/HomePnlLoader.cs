@@ -342,7 +342,7 @@ namespace App
       }
 
 
-      int requiredCoin = AppUtils.SRRCustomLeague.GetRequiredCoinToCreateNewCustomLeague();
+      int requiredCoin = AppUtils.SGKCustomLeague.GetRequiredCoinToCreateNewCustomLeague();
       CreateCustomLeagueBtn_RequiredCoinTxt_SGK.text = requiredCoin.ToString();
 
       Debug.Log("[IEInitCustomLeagues_SGK] requireCoin=" + CreateCustomLeagueBtn_RequiredCoinTxt_SGK.text);

@@ -194,6 +194,7 @@ namespace App
         if (MySRRLeague.IsCustom)
         {
           EditBtn.gameObject.SetActive(true);
+          EditBtn.onClick.RemoveAllListeners();
           EditBtn.onClick.AddListener(() =>
           {
             Vars.EditingLeagueId = MySRRLeague.Id;

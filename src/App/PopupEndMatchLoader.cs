@@ -41,10 +41,11 @@ namespace App
 
 		/// <summary>
 		/// Confetti is deleted whenever the popup is disabled or destroyed, whether the match was
-		/// won or not.
+		/// won or not; the base stops listening to UnloadPopup.
 		/// </summary>
-		private void OnDisable()
+		protected override void OnDisable()
 		{
+			base.OnDisable();
 			MatchLoader.Instance.DeleteConfettiObjs();
 		}
 

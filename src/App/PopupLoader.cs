@@ -60,7 +60,7 @@ namespace App
 			EventManager.UnloadPopup += OnUnload;
 		}
 
-		private void OnDisable()
+		protected virtual void OnDisable()
 		{
 			EventManager.UnloadPopup -= OnUnload;
 		}
@@ -130,9 +130,9 @@ namespace App
 			_alpha = _canvasGroup.alpha;
 			iTween.ValueTo(gameObject, iTween.Hash("from", _alpha, "to", value, "time", time, "onupdate", "UpdateBlackMask", "onupdatetarget", gameObject));
 
-			// The loop waits for exact equality, so it relies on the last tween update delivering
-			// the target value.
-			while (_alpha != value)
+			// The last tween update may land a hair off the target with the default easing, so the
+			// loop ends once the alpha is within 0.01 of it.
+			while (Mathf.Abs(_alpha - value) > 0.01f)
 			{
 				yield return null;
 			}

@@ -85,16 +85,14 @@ namespace App
             if (Coin >= requiredCoin)
             {
                 var ids = (string)Settings.Local.Profile.UnlockedLeagueIds.Value;
-                // Substring match on the joined string, so an id contained in a longer stored id
-                // counts as already present and is not appended.
-                if (!ids.Contains(leagueId))
+                // Whole ids are compared, and each id is stored and cached once.
+                if (!ids.Split('/').Contains(leagueId))
                 {
                     ids += "/" + leagueId;
                     Settings.Local.Profile.UnlockedLeagueIds.Value = ids;
                 }
-                // The cached list is appended even when the stored string already had the id, so
-                // repeated calls add duplicates to the list.
-                UnlockedLeaguesIds.Add(leagueId);
+                if (!UnlockedLeaguesIds.Contains(leagueId))
+                    UnlockedLeaguesIds.Add(leagueId);
                 return true;
                 
             }
@@ -123,7 +121,7 @@ namespace App
 
             var leagueId = (string)Settings.Local.LastLeagueId.Value;
             var ids = (string)Settings.Local.Profile.AchievedLeagueIds.Value;
-            if (!ids.Contains(leagueId))
+            if (!ids.Split('/').Contains(leagueId))
             {
                 ids += "/" + leagueId;
                 Settings.Local.Profile.AchievedLeagueIds.Value = ids;
@@ -134,7 +132,8 @@ namespace App
             var cupCount = ExtendedPlayerPrefs.GetInt(leagueId + "_cup_count", 0);
             cupCount += cupAmount;
             ExtendedPlayerPrefs.SetInt(leagueId + "_cup_count", cupCount);
-            AchievedLeaguesIds.Add(leagueId);
+            if (!AchievedLeaguesIds.Contains(leagueId))
+                AchievedLeaguesIds.Add(leagueId);
 
             Debug.Log("[AchieveLeague] leagueId=" + leagueId);
         }

@@ -77,15 +77,14 @@ namespace App {
 		}
 
 		public void Save() {
-			var value = JsonConvert.SerializeObject(this);
-			ExtendedPlayerPrefs.SetString("sgk_saved_data_" + this.Id, value);
-			ExtendedPlayerPrefs.SetFloat("sgk_saved_progress_" + this.Id, this.GetProgress());
-
-			// The flag is set after serialising, so the first saved copy still stores IsPlayed as
-			// false.
+			// The flag is set before serialising, so every saved copy stores IsPlayed as true.
 			if (!this.IsPlayed) {
 				this.IsPlayed = true;
 			}
+
+			var value = JsonConvert.SerializeObject(this);
+			ExtendedPlayerPrefs.SetString("sgk_saved_data_" + this.Id, value);
+			ExtendedPlayerPrefs.SetFloat("sgk_saved_progress_" + this.Id, this.GetProgress());
 
 			ud.Log("[Save] IsPlayed=" + this.IsPlayed);
 		}

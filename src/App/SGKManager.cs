@@ -36,8 +36,7 @@ namespace App
 		public bool IsTeamPicked { get; private set; }
 		private bool _isRO16Available;
 		/// <summary>
-		/// Only the 8-team setup turns this off; it is never set back to true here, so it stays off
-		/// for any later league in the same session.
+		/// Only the 8-team setup turns this off; the other setups turn it back on.
 		/// </summary>
 		private bool _isQuarterFinalsAvailable = true;
 
@@ -123,6 +122,11 @@ namespace App
         public void Init()
         {
 			CurLeague.Init();
+			// A new league starts in its groups, with nobody through from a league played before.
+			_curStage = Stage.Group;
+			_curStageIndex = 0;
+			_qualifiedTeams.Clear();
+			_playoffTeams.Clear();
 
 			CurMatches = GetMatchesByRound();
 			// Picks the user's already-finished match, so IEUpdate resumes past a played round
@@ -749,21 +753,25 @@ namespace App
 			{
 				CanPlayOffs = false;
 				_isRO16Available = true;
+				_isQuarterFinalsAvailable = true;
 			}
 			else if (teamCount == 24)
 			{
 				CanPlayOffs = true;
 				_isRO16Available = true;
+				_isQuarterFinalsAvailable = true;
 			}
 			else if (teamCount == 16)
 			{
 				CanPlayOffs = false;
 				_isRO16Available = false;
+				_isQuarterFinalsAvailable = true;
 			}
 			else if (teamCount == 12)
 			{
 				CanPlayOffs = true;
 				_isRO16Available = false;
+				_isQuarterFinalsAvailable = true;
 			}
 			else if (teamCount == 8)
 			{

@@ -220,11 +220,11 @@ namespace App
         {
             Debug.LogTrace("[IEUpdate] Start", this);
             // Applied only once per manager: when simulation is on, the current round resumes at
-            // the last finished round.
+            // the last finished round, or is set below when none has finished.
             if ((bool)Settings.Local.Sim.IsLeagueSimulated.Value && _simFlag)
             {
                 _simFlag = false;
-                _curRound = _curLeague.Rounds.Where(x => x.IsDone).Last();
+                _curRound = _curLeague.Rounds.Where(x => x.IsDone).LastOrDefault();
             }
 
             if (_curRound == null)
@@ -294,12 +294,13 @@ namespace App
 
         public bool IsRequiredCupEnough(string id)
         {
-            // An empty id means the league has no cup requirement.
+            // An empty id means the league has no cup requirement, and so does a league that is not
+            // offered here (the default team's edition), as its cup cannot be won.
             if (id == string.Empty)
                 return true;
 
             SRRLeague league = Leagues.FirstOrDefault(x => x.Id == id);
-            return league.IsAchieved;
+            return league == null || league.IsAchieved;
         }
 
         public SRRRound GetRoundById(int id)

@@ -83,6 +83,9 @@ namespace App
                 }
             }
 
+            // An earlier run hid the item template after cloning; copies of it must start active.
+            TeamItemPrefab.SetActive(true);
+
             if (ControlCenter.Instance.CurGameMode == ControlCenter.GameMode.SGK)
             {
                 // Reactivated because the SRR branch or an earlier run may have disabled it.

@@ -123,7 +123,7 @@ namespace CrossPromoPopup
 			ExtendedPlayerPrefs.SetString (imageId, sizes);
 			
 			string downloadedIds = DownloadedFileIDs.Value.ToString ();
-			if (downloadedIds.IndexOf (imageId) == -1) {
+			if (System.Array.IndexOf (downloadedIds.Split (';'), imageId) == -1) {
 				downloadedIds += ";" + imageId;
 				DownloadedFileIDs.Value = downloadedIds;
 			}
@@ -132,7 +132,7 @@ namespace CrossPromoPopup
 		public static bool IsFileDownloaded (string fileID)
 		{
 			string downloadedIds = DownloadedFileIDs.Value.ToString ();
-			return downloadedIds.IndexOf (fileID) != -1;
+			return System.Array.IndexOf (downloadedIds.Split (';'), fileID) != -1;
 		}
 		
 		public static int[] GetImageSizes (string imageId)

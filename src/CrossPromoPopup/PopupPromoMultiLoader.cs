@@ -16,8 +16,9 @@ namespace CrossPromoPopup
 		public override void Awake ()
 		{ 
 			base.Awake ();
-			 // Counts include this instance, so a second popup of either kind destroys itself.
-			 if (FindObjectsOfType<PopupPromoMultiLoader>().Length > 1 || FindObjectsOfType<PopupPromoSingleLoader>().Length > 1) {
+			 // The count of its own kind includes this instance, so any other promo popup makes this
+			 // one destroy itself.
+			 if (FindObjectsOfType<PopupPromoMultiLoader>().Length > 1 || FindObjectsOfType<PopupPromoSingleLoader>().Length > 0) {
 				Destroy (gameObject);
 			}
 		}

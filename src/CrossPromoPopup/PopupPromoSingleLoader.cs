@@ -20,7 +20,7 @@ namespace CrossPromoPopup
 			base.Awake ();
 			
 			// The same one-popup rule as the multi loader.
-			if (FindObjectsOfType<PopupPromoMultiLoader>().Length > 1
+			if (FindObjectsOfType<PopupPromoMultiLoader>().Length > 0
 				|| FindObjectsOfType<PopupPromoSingleLoader>().Length > 1) {
 				Destroy (gameObject);
 			}

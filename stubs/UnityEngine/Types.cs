@@ -144,6 +144,11 @@ namespace UnityEngine
         {
             return f < 0f ? 0f : (f > 1f ? 1f : f);
         }
+
+        public static float Abs(float f)
+        {
+            return Math.Abs(f);
+        }
     }
 
     public static class Random
