@@ -173,7 +173,7 @@ public class FlowTests
             Assert.Equal(37, played);
 
             // La Liga's required Premier League is not offered to a Real Madrid edition: the coins decide.
-            File.WriteAllText(file, "rma");
+            File.WriteAllText(file, "rma\n"); // as an editor saves it, with a line break
             game = new Game();
             game.Do("click HeaderBtn_2");
             Assert.Contains("RequiredCoin  \"200\"", game.Row("Content_2", "La Liga 2016-17"));

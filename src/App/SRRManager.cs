@@ -94,11 +94,10 @@ namespace App
             }
             else
             {
-                string id = defaultTeamData.text;
+                // Trimmed, so a line break at the end of the asset still names the team.
+                string id = defaultTeamData.text.Trim();
                 Debug.Log("[IEInitData] Default team Id=" + id);
-                // Compares against the raw text, so any surrounding whitespace or newline in the
-                // asset makes the match fail.
-                _leagues = leagues.Where(x => x.Teams.Any(y => y.Id == defaultTeamData.text)).ToList();
+                _leagues = leagues.Where(x => x.Teams.Any(y => y.Id == id)).ToList();
                 _curTeamId = id;
             }
         }
