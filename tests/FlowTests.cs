@@ -259,7 +259,7 @@ public class FlowTests
         var editor = UnityEngine.Object.FindObjectsOfType<App.CustomLeaguePnlLoader_SRR>().Single();
         editor.StartCoroutine(editor.IEInit());
         game.Do("wait 1");
-        Assert.Equal(2, editor.Filters.Count); // one a team file, on every init
+        Assert.Equal(2, editor.Filters.Count); // one per team file, on every init
     }
 
     [Fact]

@@ -123,7 +123,7 @@ namespace CrossPromoPopup
 			ExtendedPlayerPrefs.SetString (imageId, sizes);
 			
 			string downloadedIds = DownloadedFileIDs.Value.ToString ();
-			if (System.Array.IndexOf (downloadedIds.Split (';'), imageId) == -1) {
+			if (!IsFileDownloaded (imageId)) {
 				downloadedIds += ";" + imageId;
 				DownloadedFileIDs.Value = downloadedIds;
 			}
