@@ -29,13 +29,11 @@ namespace App
 		public void Init(Match match)
 		{
 			//A
-			Sprite s1 = Resources.Load<Sprite>("Textures/Flags/" + match.TeamA.Id);
-			FlagA.sprite = s1;
+			FlagA.sprite = Resources.Load<Sprite>("Textures/Flags/" + match.TeamA.Id);
 			NameA.text = match.TeamA.Id.ToUpper();
 
 			//B
-			Sprite s3 = Resources.Load<Sprite>("Textures/Flags/" + match.TeamB.Id);
-			FlagB.sprite = s3;
+			FlagB.sprite = Resources.Load<Sprite>("Textures/Flags/" + match.TeamB.Id);
 			NameB.text = match.TeamB.Id.ToUpper();
 
 			UpdateGoal(match.GoalA, match.GoalB, match.IsFinished);

@@ -42,12 +42,12 @@ namespace App
 			SGKTeamInfoPrefab.SetActive(true); 
 
 			//Teams
-			List<Team> tempTeams = thisSGKManager.CurLeague.GetMyGroup().Teams.ToList();
+			List<Team> teams = thisSGKManager.CurLeague.GetMyGroup().Teams.ToList();
 			// Teams are sorted by points before they are created, so child order is the table
 			// order.
-			tempTeams = AppUtils.SortByPoint(tempTeams);
+			teams = AppUtils.SortByPoint(teams);
 
-			foreach (Team team in tempTeams)
+			foreach (Team team in teams)
 			{
 				GameObject obj = GameObject.Instantiate(SGKTeamInfoPrefab);
 				obj.name = team.Name;

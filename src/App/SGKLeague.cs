@@ -5,7 +5,6 @@ using System.Text;
 using System.Collections.Generic;
 using ud = UnityEngine.Debug;
 using Newtonsoft.Json;
-using App;
 
 namespace App {
 	/// <summary>
@@ -65,15 +64,15 @@ namespace App {
 		}
 
 		public float GetProgress() {
-			var num = (from x in this.Rounds
+			var doneCount = (from x in this.Rounds
 				where x.IsDone
-				select x).Count<SGKRound>();
+				select x).Count();
 
 			// With no rounds this divides zero by zero and returns NaN; 3 done of 8 gives 0.375,
 			// rounded to 0.38.
-			var num2 = (float) num / (float) this.Rounds.Count;
+			var progress = (float) doneCount / this.Rounds.Count;
 
-			return (float) Math.Round(num2, 2);
+			return (float) Math.Round(progress, 2);
 		}
 
 		public void Save() {
@@ -90,19 +89,19 @@ namespace App {
 		}
 
 		public void Load() {
-			var @string = ExtendedPlayerPrefs.GetString("sgk_saved_data_" + this.Id, string.Empty);
+			var json = ExtendedPlayerPrefs.GetString("sgk_saved_data_" + this.Id, string.Empty);
 			// Only persisted fields are copied back; the JsonIgnore flags and Progress keep their
 			// current values.
-			var sgkleague = JsonConvert.DeserializeObject<SGKLeague>(@string);
-			this.Id = sgkleague.Id;
-			this.Name = sgkleague.Name;
-			this.Price = sgkleague.Price;
-			this.RequiredCup = sgkleague.RequiredCup;
-			this.Groups = sgkleague.Groups;
-			this.CurRoundId = sgkleague.CurRoundId;
-			this.LastStage = sgkleague.LastStage;
-			this.Rounds = sgkleague.Rounds;
-			this.IsPlayed = sgkleague.IsPlayed;
+			var saved = JsonConvert.DeserializeObject<SGKLeague>(json);
+			this.Id = saved.Id;
+			this.Name = saved.Name;
+			this.Price = saved.Price;
+			this.RequiredCup = saved.RequiredCup;
+			this.Groups = saved.Groups;
+			this.CurRoundId = saved.CurRoundId;
+			this.LastStage = saved.LastStage;
+			this.Rounds = saved.Rounds;
+			this.IsPlayed = saved.IsPlayed;
 		}
 
 		public void DeleteSaveData() {
@@ -114,9 +113,9 @@ namespace App {
 		}
 
 		public bool HasSavedData() {
-			var @string = ExtendedPlayerPrefs.GetString("sgk_saved_data_" + this.Id, string.Empty);
+			var json = ExtendedPlayerPrefs.GetString("sgk_saved_data_" + this.Id, string.Empty);
 			var result = false;
-			if (@string != string.Empty) {
+			if (json != string.Empty) {
 				// Progress is refreshed only when saved data exists, otherwise it keeps its
 				// previous value.
 				this.Progress = ExtendedPlayerPrefs.GetFloat("sgk_saved_progress_" + this.Id, 0f);
@@ -152,7 +151,7 @@ namespace App {
 			else {
 				result = (from x in this.Rounds
 					where x.Id == roundId
-					select x).FirstOrDefault<SGKRound>();
+					select x).FirstOrDefault();
 			}
 
 			return result;
@@ -161,29 +160,29 @@ namespace App {
 		public SGKManager.SGKGroup GetMyGroup() {
 			return (from x in this.Groups
 				where x.IsMine
-				select x).First<SGKManager.SGKGroup>();
+				select x).First();
 		}
 
 		public void SetMyGroup(string name) {
 			(from x in this.Groups
 				where x.Name == name
-				select x).First<SGKManager.SGKGroup>().IsMine = true;
+				select x).First().IsMine = true;
 		}
 
 		public Team GetMyTeam() {
 			return (from x in (from x in this.Groups
 					where x.IsMine
-					select x).First<SGKManager.SGKGroup>().Teams
+					select x).First().Teams
 				where x.IsMine
-				select x).First<Team>();
+				select x).First();
 		}
 
 		public void SetMyTeam(string id) {
 			(from y in (from x in this.Groups
 					where x.IsMine
-					select x).First<SGKManager.SGKGroup>().Teams
+					select x).First().Teams
 				where y.Id == id
-				select y).First<Team>().IsMine = true;
+				select y).First().IsMine = true;
 		}
 
 		public void MoveMyTeamToTop() {
@@ -191,7 +190,7 @@ namespace App {
 			// other teams keep their order.
 			this.GetMyGroup().Teams = (from x in this.GetMyGroup().Teams
 				orderby !x.IsMine
-				select x).ToList<Team>();
+				select x).ToList();
 		}
 
 		public bool IsGroupEnds() {
@@ -205,8 +204,8 @@ namespace App {
 
 		public List<Team> GetAllTeams() {
 			var list = new List<Team>();
-			foreach (var sgkgroup in this.Groups) {
-				list.AddRange(sgkgroup.Teams);
+			foreach (var group in this.Groups) {
+				list.AddRange(group.Teams);
 			}
 
 			return list;

@@ -229,7 +229,7 @@ namespace App
 
 		private List<Match> GetKnockoutMatches(int roundId)
 		{
-			List<Match> groupMatches = new List<Match>();
+			List<Match> knockoutMatches = new List<Match>();
 
 			Debug.Log("[GetGroupMatches] _qualifiedTeams.Count=" + _qualifiedTeams.Count, this);
 			Debug.Log("[GetGroupMatches] _playoffTeams.Count=" + _playoffTeams.Count, this);
@@ -259,7 +259,7 @@ namespace App
 
 					Match match = new Match(_matchId++, firstTeam, secondTeam, false);
 
-					groupMatches.Add(match);
+					knockoutMatches.Add(match);
 				}
 
 				if (CanPlayOffs)
@@ -279,7 +279,7 @@ namespace App
 
 							Match match = new Match(_matchId++, _playoffTeams[i - 1], _playoffTeams[i], false);
 
-							groupMatches.Add(match);
+							knockoutMatches.Add(match);
 						}
 					}
 				}
@@ -299,12 +299,12 @@ namespace App
 						counter = 0;
 						Match match = new Match(_matchId++, _qualifiedTeams[i - 1], _qualifiedTeams[i], false);
 
-						groupMatches.Add(match);
+						knockoutMatches.Add(match);
 					}
 				}
 			}
 
-			return groupMatches;
+			return knockoutMatches;
 		}
 
 		private Match _curMatch;
@@ -460,7 +460,7 @@ namespace App
 		{
 			if (_curStage == Stage.Group)
 			{
-				List<Team> temp = new List<Team>();
+				List<Team> playoffCandidates = new List<Team>();
 
 				foreach (SGKGroup group in CurLeague.Groups)
 				{
@@ -472,7 +472,7 @@ namespace App
 
 						if (playoff != null)
 						{
-							temp.Add(playoff);
+							playoffCandidates.Add(playoff);
 						}
 					}
 
@@ -487,15 +487,15 @@ namespace App
 					// The user's third-placed team is always kept for the playoffs, and the rest
 					// of the slots are filled from a random draw. 4 teams with a round of 16, 2
 					// without: 24 teams gives 4 of 6 third places, 12 gives 2 of 3.
-					Team playoffUser = temp.FirstOrDefault(x => x.IsMine);
+					Team playoffUser = playoffCandidates.FirstOrDefault(x => x.IsMine);
 
 					if (playoffUser != null)
 					{
 						_playoffTeams.Add(playoffUser);
-						temp.Remove(playoffUser);
+						playoffCandidates.Remove(playoffUser);
 					}
 
-					LegacyUtils.Shuffle(temp);
+					LegacyUtils.Shuffle(playoffCandidates);
 
 					int takenTeamCount = 4;
 
@@ -506,14 +506,14 @@ namespace App
 
 					if (_playoffTeams.Count == 1)
 					{
-						_playoffTeams.AddRange(temp.Take(takenTeamCount - 1).ToList());
+						_playoffTeams.AddRange(playoffCandidates.Take(takenTeamCount - 1).ToList());
 					}
 					else if (_playoffTeams.Count == 0)
 					{
-						_playoffTeams.AddRange(temp.Take(takenTeamCount).ToList());
+						_playoffTeams.AddRange(playoffCandidates.Take(takenTeamCount).ToList());
 					}
 
-					temp = null;
+					playoffCandidates = null;
 				}
 
 				if (!CurLeague.GetMyTeam().IsQualified)
