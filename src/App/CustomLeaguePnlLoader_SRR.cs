@@ -371,15 +371,15 @@ namespace App
 
             // Filter index 1 is the team set used for custom leagues; this needs at least two team
             // files to exist.
-            List<Team> temp = _filters[1].Teams;
-            temp = temp.OrderBy(x => x.Name).ToList();
+            List<Team> teams = _filters[1].Teams;
+            teams = teams.OrderBy(x => x.Name).ToList();
             Team userTeam = AppUtils.GetUserTeam(null);
             if (userTeam != null)
             {
-                temp.Insert(0, userTeam);
+                teams.Insert(0, userTeam);
             }
 
-            AddAvailableTeam(temp);
+            AddAvailableTeam(teams);
 
             yield return new WaitForSeconds(0.1f);
 
@@ -511,8 +511,6 @@ namespace App
                 _filters = new List<Filter>();
             }
             _filters.Clear();
-
-            List<Filter> result = new List<Filter>();
 
             TextAsset[] rawDataList = Resources.LoadAll<TextAsset>("Data/Custom/Teams/");
             foreach (var item in rawDataList)

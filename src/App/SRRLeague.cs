@@ -46,10 +46,9 @@ namespace App
         /// </summary>
         public float GetProgress()
         {
-            int matchCount = Rounds.Where(x => x.IsDone).Count();
-            float p = (float)matchCount / (float)Rounds.Count;
-            float rounded = (float)Math.Round(p, 2);
-            return rounded;
+            int doneRoundCount = Rounds.Where(x => x.IsDone).Count();
+            float p = (float)doneRoundCount / Rounds.Count;
+            return (float)Math.Round(p, 2);
         }
 
         public void Save()

@@ -144,7 +144,7 @@ namespace App
                     char ch = chars2[0];
                     chars2[0] = chars2[1];
                     chars2[1] = ch;
-                    data2match += chars2[0].ToString() + string.Empty + chars2[1].ToString() + " ";
+                    data2match += chars2[0].ToString() + chars2[1].ToString() + " ";
                 }
                 data2match = data2match.Trim();
                 count++;
@@ -308,8 +308,7 @@ namespace App
             if (id == 0)
                 return null;
 
-            SRRRound round = _curLeague.Rounds.FirstOrDefault(x => x.Id == id);
-            return round;
+            return _curLeague.Rounds.FirstOrDefault(x => x.Id == id);
         }
 
         public void SetLeague(SRRLeague league)
