@@ -63,8 +63,8 @@ namespace App
 
             // About one roll in five ignores team strength and gives each side 0..5 goals
             // uniformly.
-            var a = Random.Range(1, 101);
-            if (a <= 20)
+            var roll = Random.Range(1, 101);
+            if (roll <= 20)
             {
                 goalA = Random.Range(0, 6);
                 goalB = Random.Range(0, 6);

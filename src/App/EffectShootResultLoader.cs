@@ -98,8 +98,8 @@ namespace App
                     break;
             }
 
-            bool isACompleted = false;
-            bool isBCompleted = false;
+            bool isImageCompleted = false;
+            bool isTextCompleted = false;
 
             iTween.ValueTo(MyImage.gameObject, iTween.Hash(
                 "from", 0,
@@ -111,7 +111,7 @@ namespace App
                 }),
                 "oncomplete", new System.Action<System.Object>((a) =>
                 {
-                    isACompleted = true;
+                    isImageCompleted = true;
                 }),
                 "easetype", iTween.EaseType.linear));
 
@@ -125,21 +125,21 @@ namespace App
                 }),
                 "oncomplete", new System.Action<System.Object>((a) =>
                 {
-                    isBCompleted = true;
+                    isTextCompleted = true;
                 }),
                 "easetype", iTween.EaseType.linear));
 
             // Continues as soon as either tween reports completion; the 0.5 s text slide ends
             // first.
-            while (isACompleted == false && isBCompleted == false)
+            while (isImageCompleted == false && isTextCompleted == false)
             {
                 yield return null;
             }
 
             yield return new WaitForSeconds(0.5f);
 
-            isACompleted = false;
-            isBCompleted = false;
+            isImageCompleted = false;
+            isTextCompleted = false;
             iTween.ValueTo(MyText.gameObject, iTween.Hash(
                 "from", _myTextRT.anchoredPosition,
                 "to", _dest,
@@ -150,7 +150,7 @@ namespace App
                 }),
                 "oncomplete", new System.Action<System.Object>((a) =>
                 {
-                    isBCompleted = true;
+                    isTextCompleted = true;
                 }),
                 "easetype", iTween.EaseType.linear));
 
@@ -164,12 +164,12 @@ namespace App
                 }),
                 "oncomplete", new System.Action<System.Object>((a) =>
                 {
-                    isACompleted = true;
+                    isImageCompleted = true;
                 }),
                 "easetype", iTween.EaseType.linear));
 
             // The 1 s image fade-out outlasts the text, so both are awaited.
-            while (isACompleted == false || isBCompleted == false)
+            while (isImageCompleted == false || isTextCompleted == false)
             {
                 yield return null;
             }

@@ -261,7 +261,7 @@ namespace App
         int count = 1;
         foreach (SGKManager.SGKChapter chapter in ControlCenter.Instance.MySGKManager.Chapters)
         {
-          GameObject chapterObj = (GameObject)Instantiate(ChapterPrefab);
+          GameObject chapterObj = Instantiate(ChapterPrefab);
           chapterObj.transform.SetParent(Holder_1, false);
           var chapterLoader = chapterObj.GetComponent<ChapterLoader>();
           yield return StartCoroutine(chapterLoader.IEInit(chapter, this));
@@ -283,7 +283,7 @@ namespace App
           {
             SGKLeague league = ControlCenter.Instance.MySGKManager.Leagues.FirstOrDefault(x => x.Id == id);
 
-            GameObject leagueObj = (GameObject)Instantiate(LeagueItemPrefab);
+            GameObject leagueObj = Instantiate(LeagueItemPrefab);
             leagueObj.transform.SetParent(Holder_1, false);
             var loader = leagueObj.GetComponent<LeagueItemLoader>();
             loader.MySGKLeague = league;
@@ -329,7 +329,7 @@ namespace App
           league.IsAchieved = league.IsAvailable = league.IsUnlocked = true;
         }
 
-        GameObject obj = (GameObject)Instantiate(LeagueItemPrefab);
+        GameObject obj = Instantiate(LeagueItemPrefab);
         obj.name = league.Name;
         obj.transform.SetParent(Holder_2, false);
         var loader = obj.GetComponent<LeagueItemLoader>();
@@ -380,7 +380,7 @@ namespace App
           league.IsAvailable = true;
         }
 
-        GameObject obj = (GameObject)Instantiate(LeagueItemPrefab);
+        GameObject obj = Instantiate(LeagueItemPrefab);
         obj.name = league.Name;
         obj.transform.SetParent(Holder_2, false);
         var loader = obj.GetComponent<LeagueItemLoader>();
@@ -435,7 +435,7 @@ namespace App
           league.IsAchieved = league.IsAvailable = league.IsUnlocked = true;
         }
 
-        GameObject obj = (GameObject)Instantiate(LeagueItemPrefab);
+        GameObject obj = Instantiate(LeagueItemPrefab);
         obj.name = league.Name;
         obj.transform.SetParent(Holder_2, false);
         var loader = obj.GetComponent<LeagueItemLoader>();

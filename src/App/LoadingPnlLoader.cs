@@ -15,7 +15,7 @@ namespace App
     public Slider MySlider;
     private bool _canRunSlider = true;
     private bool _isSliderRunning;
-    private float _startTime;
+    private float _elapsedTime;
     private float _endTime = 3f;
 
     private void Awake()
@@ -29,12 +29,12 @@ namespace App
     {
       _isSliderRunning = true;
 
-      // _startTime adds up elapsed seconds, so at 1.5 s the bar shows 0.5. The last frame can
+      // _elapsedTime adds up seconds, so at 1.5 s the bar shows 0.5. The last frame can
       // overshoot past 1, and the slider clamps that.
-      while (_startTime < _endTime)
+      while (_elapsedTime < _endTime)
       {
-        _startTime += Time.deltaTime;
-        MySlider.value = _startTime / _endTime;
+        _elapsedTime += Time.deltaTime;
+        MySlider.value = _elapsedTime / _endTime;
         yield return null;
       }
 

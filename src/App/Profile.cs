@@ -15,7 +15,7 @@ namespace App
             // Lists are split from '/'-joined strings, so an id containing '/' would be stored as
             // two entries.
             AchievedLeaguesIds = LoadAchievedLeaguesIds();
-            UnlockedLeaguesIds = LoadUnlockedLeagueId();
+            UnlockedLeaguesIds = LoadUnlockedLeaguesIds();
         }
 
         public int Coin
@@ -99,13 +99,12 @@ namespace App
             return false;
         }
 
-        private List<string> LoadUnlockedLeagueId()
+        private List<string> LoadUnlockedLeaguesIds()
         {
             var ids = (string)Settings.Local.Profile.UnlockedLeagueIds.Value;
             // A stored string starting with '/' yields an empty first entry; an empty string
             // yields a one-element list holding "".
-            var list = ids.Split('/').ToList();
-            return list;
+            return ids.Split('/').ToList();
         }
 
         /// <summary>
@@ -141,8 +140,7 @@ namespace App
         private List<string> LoadAchievedLeaguesIds()
         {
             var ids = (string)Settings.Local.Profile.AchievedLeagueIds.Value;
-            var list = ids.Split('/').ToList();
-            return list;
+            return ids.Split('/').ToList();
         }
     }
 }

@@ -80,11 +80,9 @@ namespace App
         /// </summary>
         public void Init(string teamAId, string teamBId)
         {
-            var leftSprite = Resources.Load<Sprite>("Textures/Flags/" + teamAId);
-            LeftFlag.sprite = leftSprite;
+            LeftFlag.sprite = Resources.Load<Sprite>("Textures/Flags/" + teamAId);
             LeftName.text = teamAId.ToUpper();
-            var rightSprite = Resources.Load<Sprite>("Textures/Flags/" + teamBId);
-            RightFlag.sprite = rightSprite;
+            RightFlag.sprite = Resources.Load<Sprite>("Textures/Flags/" + teamBId);
             RightName.text = teamBId.ToUpper();
 
             // Both texts and both counters restart at 0 for a new match.
