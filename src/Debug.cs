@@ -79,10 +79,10 @@ public static class Debug
         // and CurLogLevel set elsewhere has no effect.
         CurLogLevel = LogLevel.NONE;
 
-        var level2 = (int) CurLogLevel;
+        var curLevel = (int) CurLogLevel;
         // Lower numbers rank as more important; a message is shown when its level is at or below
         // the current one.
-        if ((int) level <= level2)
+        if ((int) level <= curLevel)
             return true;
 
         return false;

@@ -16,23 +16,22 @@ public class Gradient : BaseMeshEffect
 		List<UIVertex> vertexList = new List<UIVertex>();
 		helper.GetUIVertexStream(vertexList);
 
-        // Despite the names, "top" ends up as the smallest y and "bottom" as the largest.
-        var top = vertexList[0].position.y;
+        var minY = vertexList[0].position.y;
 
-        var bottom = vertexList[0].position.y;
+        var maxY = vertexList[0].position.y;
         for (var i = 1; i < vertexList.Count; i++)
         {
             var y = vertexList[i].position.y;
 
-            // The else-if is sound because top and bottom start at the same value, and a value
+            // The else-if is sound because minY and maxY start at the same value, and a value
             // cannot be both above the maximum and below the minimum.
-            if (y > bottom)
-                bottom = y;
-            else if (y < top)
-                top = y;
+            if (y > maxY)
+                maxY = y;
+            else if (y < minY)
+                minY = y;
         }
 
-        var uiElementHeight = bottom-top;
+        var uiElementHeight = maxY-minY;
 		
 		UIVertex v;
 		v = new UIVertex();
@@ -42,7 +41,7 @@ public class Gradient : BaseMeshEffect
             helper.PopulateUIVertex(ref v, i);
             // A flat mesh has zero height, so the division gives NaN or infinity for the lerp
             // factor.
-            v.color = Color32.Lerp(bottomColor, topColor, (v.position.y-top)/uiElementHeight);
+            v.color = Color32.Lerp(bottomColor, topColor, (v.position.y-minY)/uiElementHeight);
             helper.SetUIVertex(v, i);
         }
 	}

@@ -8,7 +8,7 @@ public class PopupStarsLoader : MonoBehaviour {
 
 	private float _star;
 	private int _floor;
-	private float _remainers;
+	private float _remainder;
 	
 	private static PopupStarsLoader _myInstance;
 	public static PopupStarsLoader Instance
@@ -55,7 +55,7 @@ public class PopupStarsLoader : MonoBehaviour {
 		{
 			// Example: 3.5 gives three full stars, a fourth filled halfway, and the fifth hidden.
 			_floor = Mathf.FloorToInt(_star);			
-			_remainers = _star - _floor;
+			_remainder = _star - _floor;
 			
 			int count = 0;
 			foreach(Transform t in _starImages)
@@ -70,7 +70,7 @@ public class PopupStarsLoader : MonoBehaviour {
 					Image remainStar = _starImages[count].GetComponent<Image>();
 					remainStar.type = Image.Type.Filled;
 					remainStar.fillMethod = Image.FillMethod.Horizontal;
-					remainStar.fillAmount = _remainers;
+					remainStar.fillAmount = _remainder;
 				}				
 				count++;
 			}

@@ -164,11 +164,11 @@ public class TestPnlLoader : MonoBehaviour
 
     private void UpdateIMS()
     {
-        bool isTrue = (bool)App.Settings.Local.Sim.IsMatchSimulated.Value;
+        bool isMatchSimulated = (bool)App.Settings.Local.Sim.IsMatchSimulated.Value;
 
         // The custom-result panel only shows while match simulation is on.
-        MatchSimPnl.gameObject.SetActive(isTrue);
-        MatchSimTxt.text = string.Format("Is match simulated: {0}", isTrue ? "YES" : "NO");
+        MatchSimPnl.gameObject.SetActive(isMatchSimulated);
+        MatchSimTxt.text = string.Format("Is match simulated: {0}", isMatchSimulated ? "YES" : "NO");
     }
 
     private void UpdateIKNS()

@@ -31,8 +31,7 @@ namespace CrossPromoPopup
 			Rect rect = new Rect (0, 0, _texture.width, _texture.height);
 			Vector2 pivot = new Vector2 (0.5f, 0.5f);
 			
-			Sprite myItemSprite = Sprite.Create (_texture, rect, pivot);
-			return myItemSprite;
+			return Sprite.Create (_texture, rect, pivot);
 		}
 		
 		public static List<PromoItem> GetPromoItemsFromRawData (string _rawData)
@@ -139,10 +138,10 @@ namespace CrossPromoPopup
 		{
 			// A failed TryParse sets that dimension to 0, not to the default.
 			int width = 512, height = 250;/* default sizes */
-			string[] sizes = ExtendedPlayerPrefs.GetString (imageId, string.Empty).ToString ().Split ('-');
+			string[] sizes = ExtendedPlayerPrefs.GetString (imageId, string.Empty).Split ('-');
 			if (sizes.Length == 2) {
-				int.TryParse (sizes [0].ToString (), out width);
-				int.TryParse (sizes [1].ToString (), out height);
+				int.TryParse (sizes [0], out width);
+				int.TryParse (sizes [1], out height);
 				Debug.Log ("Parsed image size:" + width + "-" + height);
 			} else {
 				Debug.Log ("Get default image size:" + width + "-" + height);

@@ -55,8 +55,8 @@ namespace CrossPromoPopup
 			switch (promoType) {
 			case PromoType.Single:				
 				// Only one random item is downloaded; if its image fails, no popup is shown.
-				int randomnIndex = Random.Range (0, promoItems.Count);
-				PromoItem promoItem = promoItems [randomnIndex];
+				int randomIndex = Random.Range (0, promoItems.Count);
+				PromoItem promoItem = promoItems [randomIndex];
 				yield return StartCoroutine (promoItem.IEDownloadSprite ());
 				
 				if (promoItem.MyImageSprite != null) {

@@ -42,15 +42,15 @@ namespace CrossPromoPopup
 						// must download them again to show them.
 						promoItem.IsReady = false;
 						
-						GameObject childChild = (GameObject)Instantiate (OverlayManager.Instance.PopupPromoMultiChildPrefab);
-						childChild.transform.SetParent (MyContent, false);
-						PopupPromoMultiChildLoader loader = childChild.GetComponent<PopupPromoMultiChildLoader> ();
+						GameObject child = Instantiate (OverlayManager.Instance.PopupPromoMultiChildPrefab);
+						child.transform.SetParent (MyContent, false);
+						PopupPromoMultiChildLoader loader = child.GetComponent<PopupPromoMultiChildLoader> ();
 						
 						loader.MyImage.sprite = promoItem.MyImageSprite;
 						loader.Name.text = promoItem.Name;
 						loader.SetListener (promoItem.PromoUrl);
 						
-						GameObject rateStar = (GameObject)Instantiate (OverlayManager.Instance.PopupStarPrefab);
+						GameObject rateStar = Instantiate (OverlayManager.Instance.PopupStarPrefab);
 						rateStar.transform.SetParent (loader.StarsHolder, false);
 						PopupStarsLoader starsLoader = rateStar.GetComponent<PopupStarsLoader> ();
 						starsLoader.SetStarNumber (promoItem.Rate);

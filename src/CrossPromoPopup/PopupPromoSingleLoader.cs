@@ -41,7 +41,7 @@ namespace CrossPromoPopup
 				Application.OpenURL (PromoItem.PromoUrl);
 			});
 
-			GameObject rateStar = (GameObject)Instantiate (OverlayManager.Instance.PopupStarPrefab);
+			GameObject rateStar = Instantiate (OverlayManager.Instance.PopupStarPrefab);
 			rateStar.transform.SetParent (RatingStarsHolder, false);
 			PopupStarsLoader starsLoader = rateStar.GetComponent<PopupStarsLoader> ();
 			starsLoader.SetStarNumber (PromoItem.Rate);

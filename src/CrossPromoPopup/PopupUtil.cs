@@ -11,7 +11,7 @@ namespace CrossPromoPopup
 			// hierarchy.
 			OverlayManager.Instance.PopupHolder.gameObject.SetActive (true);
 			Debug.Log ("LoadPopupPromoSingle");
-			GameObject childObject = (GameObject)UnityEngine.Object.Instantiate (OverlayManager.Instance.PopupPromoSinglePrefab);
+			GameObject childObject = UnityEngine.Object.Instantiate (OverlayManager.Instance.PopupPromoSinglePrefab);
 			childObject.transform.SetParent (OverlayManager.Instance.PopupHolder, false);
 			PopupPromoSingleLoader loader = childObject.GetComponent<PopupPromoSingleLoader> ();
 			// Set before Start runs on the next frame, where the loader reads it.
@@ -22,7 +22,7 @@ namespace CrossPromoPopup
 		{
 			OverlayManager.Instance.PopupHolder.gameObject.SetActive (true);
 			Debug.Log ("LoadPopupPromoMulti");
-			GameObject childObject = (GameObject)UnityEngine.Object.Instantiate (OverlayManager.Instance.PopupPromoMultiPrefab);
+			GameObject childObject = UnityEngine.Object.Instantiate (OverlayManager.Instance.PopupPromoMultiPrefab);
 			childObject.transform.SetParent (OverlayManager.Instance.PopupHolder, false);
 			PopupPromoMultiLoader loader = childObject.GetComponent<PopupPromoMultiLoader> ();
 			// The same list is shared; the loader reads IsReady on these items as downloads

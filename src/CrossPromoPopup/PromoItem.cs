@@ -34,7 +34,6 @@ namespace CrossPromoPopup
 		public IEnumerator IEDownloadSprite ()
 		{ 			
 			string url = ImageUrl;
-			Sprite sprite = null;
 			
 			// The cache key is the last URL segment, so two URLs ending in the same file name
 			// share one cached image.
@@ -76,8 +75,7 @@ namespace CrossPromoPopup
 			}
 			
 			if (texture != null) {
-				sprite = CrossPromoUtil.ConvertTextureToSprite (texture);
-				MyImageSprite = sprite;
+				MyImageSprite = CrossPromoUtil.ConvertTextureToSprite (texture);
 				// Set only on success; a failed download leaves IsReady false.
 				IsReady = true;
 			}
